@@ -1,3 +1,4 @@
+using LS.DAL_SQL;
 using System;
 using System.Data;
 using System.Data.SqlClient;

@@ -1,4 +1,5 @@
 using GARTATRO.Model;
+using LS.DAL_SQL;
 using System;
 using System.Data;
 using System.Data.SqlClient;

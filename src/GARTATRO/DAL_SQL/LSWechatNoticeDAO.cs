@@ -1,3 +1,4 @@
+using LS.DAL_SQL;
 using System;
 using System.Data.SqlClient;
 using System.Data;

@@ -1,3 +1,4 @@
+using GARTATRO.DAL_SQL;
 using LS.Model;
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,9 @@
+namespace GARTATRO.Model
+{
+    /// <summary>
+    /// 同 LS.Model.Mg
+    /// </summary>
+    public class Mg : LS.Model.Mg
+    {
+    }
+}

@@ -1,0 +1,1 @@
+namespace SqlServerStandIn { internal static class Program { private static void Main() { } } }
