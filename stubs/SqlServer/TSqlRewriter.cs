@@ -728,8 +728,10 @@ namespace SqlServerStandIn
                     limit = fetch.ToString(CultureInfo.InvariantCulture);
                 }
 
+                List<Token> replacement = Words("LIMIT " + limit + " OFFSET " + offset.ToString(CultureInfo.InvariantCulture));
                 list.RemoveRange(i, j - i);
-                list.InsertRange(i, Words("LIMIT " + limit + " OFFSET " + offset.ToString(CultureInfo.InvariantCulture)));
+                list.InsertRange(i, replacement);
+                i += replacement.Count - 1;
             }
         }
 
