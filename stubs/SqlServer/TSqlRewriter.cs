@@ -167,7 +167,8 @@ namespace SqlServerStandIn
             {
                 if (t.IsWord(word))
                 {
-                    return true;
+                    // ALTER TABLE t DROP COLUMN c is one statement
+                    return !(t.IsWord("DROP") && current[0].IsWord("ALTER"));
                 }
             }
 
