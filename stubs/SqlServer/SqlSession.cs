@@ -840,6 +840,11 @@ namespace SqlServerStandIn
                     + ".dbo." + match.Groups[1].Value + "'; column does not allow nulls. " + (kind == StatementKind.Update ? "UPDATE" : "INSERT") + " fails.");
             }
 
+            if (m.StartsWith("CHECK constraint failed", StringComparison.Ordinal))
+            {
+                return new SqlServerException(8152, "String or binary data would be truncated.");
+            }
+
             if ((match = Regex.Match(m, "^near \"(.*)\": syntax error$")).Success)
             {
                 return new SqlServerException(102, "Incorrect syntax near '" + match.Groups[1].Value + "'.", 15);

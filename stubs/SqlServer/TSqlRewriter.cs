@@ -763,7 +763,7 @@ namespace SqlServerStandIn
 
         /// <summary>
         /// CREATE TABLE: IDENTITY → INTEGER PRIMARY KEY AUTOINCREMENT (another declared key → UNIQUE),
-        /// declared type names kept, text columns COLLATE NOCASE.
+        /// declared type names kept, text columns COLLATE NOCASE (and no longer than their declared size).
         /// </summary>
         private static List<Token> RewriteCreateTable(List<Token> list)
         {
@@ -950,6 +950,14 @@ namespace SqlServerStandIn
                 || baseType == "text" || baseType == "ntext")
             {
                 result.AddRange(Words("COLLATE NOCASE"));
+                int size;
+                if (type.Contains("(") && int.TryParse(type.Substring(baseType.Length + 1).TrimEnd(')'), out size) && size < 2147483647)
+                {
+                    // a longer value fails as in SQL Server (trailing spaces aside)
+                    result.AddRange(Words("CHECK (length(rtrim("));
+                    result.Add(def[0]);
+                    result.AddRange(Words(")) <= " + size.ToString(CultureInfo.InvariantCulture) + ")"));
+                }
             }
 
             result.AddRange(rest);
