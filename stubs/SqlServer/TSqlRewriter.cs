@@ -1,3 +1,5 @@
+// Part of the stand-in for Microsoft SQL Server (not the real server): rewrites the T-SQL that the built library
+// sends into SQLite for SqlSession.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
