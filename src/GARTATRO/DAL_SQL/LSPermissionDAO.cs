@@ -191,7 +191,7 @@ namespace GARTATRO.DAL_SQL
                 command.CommandText = "select * from [ls_permission] WHERE role=@role " + Condition.ToString();
                 command.Parameters.AddWithValue("@role", Role);
                 command.Parameters.AddWithValue("@department", Department);
-                command.Parameters.AddWithValue("@staffid", StaffId);
+                command.Parameters.AddWithValue("@staffid", (object)StaffId ?? DBNull.Value);
                 SqlDataAdapter myDa = new SqlDataAdapter();
                 DataSet myDs = new DataSet();
                 myDa.SelectCommand = command;
@@ -229,7 +229,7 @@ namespace GARTATRO.DAL_SQL
             {
                 SqlCommand command = connection.CreateCommand();
                 command.CommandText = "select distinct managedepartment from [ls_permission] WHERE staffid =@staffid" + Condition;
-                command.Parameters.AddWithValue("@role", Role);
+                command.Parameters.AddWithValue("@role", (object)Role ?? DBNull.Value);
                 command.Parameters.AddWithValue("@staffid", StaffId);
                 SqlDataAdapter myDa = new SqlDataAdapter();
                 DataSet myDs = new DataSet();
