@@ -1024,7 +1024,7 @@ namespace LS.DAL_SQL
                 comm.CommandText = "select count(*) from ls_staff where ([人员编号]=@staffid OR [登录名]=@staffid OR [智能卡]=@staffid OR [姓名] LIKE @staff) " + department;
                 comm.Parameters.AddWithValue("@staffid", Staff);
                 comm.Parameters.AddWithValue("@staff", "%" + Staff + "%");
-                comm.Parameters.AddWithValue("@department", Department);
+                comm.Parameters.AddWithValue("@department", (object)Department ?? DBNull.Value);
                 try
                 {
                     if (sqlconn.State != ConnectionState.Open)
@@ -1063,28 +1063,28 @@ namespace LS.DAL_SQL
                 string SelectId = this.SelectId(Ds.Tables["all"].Rows[n]["人员编号"].ToString());
                 if (SelectId != string.Empty)
                 {
-                    if (Ds.Tables["all"].Columns.Contains("登录名"))
+                    if (Ds.Tables["all"].Columns.Contains("登录名") && !string.IsNullOrWhiteSpace(Ds.Tables["all"].Rows[n]["登录名"].ToString()))
                     {
                         if (this.DuplicateCheck(Ds.Tables["all"].Rows[n]["登录名"].ToString(), SelectId) > 0)
                         {
                             Ds.Tables["all"].Rows[n]["错误提示"] = Ds.Tables["all"].Rows[n]["错误提示"].ToString() + "登录名有重复 ";
                         }
                     }
-                    if (Ds.Tables["all"].Columns.Contains("智能卡"))
+                    if (Ds.Tables["all"].Columns.Contains("智能卡") && !string.IsNullOrWhiteSpace(Ds.Tables["all"].Rows[n]["智能卡"].ToString()))
                     {
                         if (this.DuplicateCheck(Ds.Tables["all"].Rows[n]["智能卡"].ToString(), SelectId) > 0)
                         {
                             Ds.Tables["all"].Rows[n]["错误提示"] = Ds.Tables["all"].Rows[n]["错误提示"].ToString() + "智能卡有重复 ";
                         }
                     }
-                    if (Ds.Tables["all"].Columns.Contains("电话"))
+                    if (Ds.Tables["all"].Columns.Contains("电话") && !string.IsNullOrWhiteSpace(Ds.Tables["all"].Rows[n]["电话"].ToString()))
                     {
                         if (this.DuplicateCheck(Ds.Tables["all"].Rows[n]["电话"].ToString(), SelectId) > 0)
                         {
                             Ds.Tables["all"].Rows[n]["错误提示"] = Ds.Tables["all"].Rows[n]["错误提示"].ToString() + "电话有重复 ";
                         }
                     }
-                    if (Ds.Tables["all"].Columns.Contains("邮箱"))
+                    if (Ds.Tables["all"].Columns.Contains("邮箱") && !string.IsNullOrWhiteSpace(Ds.Tables["all"].Rows[n]["邮箱"].ToString()))
                     {
                         if (this.DuplicateCheck(Ds.Tables["all"].Rows[n]["邮箱"].ToString(), SelectId) > 0)
                         {
@@ -1121,28 +1121,28 @@ namespace LS.DAL_SQL
                     {
                         Ds.Tables["all"].Rows[n]["错误提示"] = Ds.Tables["all"].Rows[n]["错误提示"].ToString() + "人员编号有重复 ";
                     }
-                    if (Ds.Tables["all"].Columns.Contains("登录名"))
+                    if (Ds.Tables["all"].Columns.Contains("登录名") && !string.IsNullOrWhiteSpace(Ds.Tables["all"].Rows[n]["登录名"].ToString()))
                     {
                         if (this.DuplicateCheck(Ds.Tables["all"].Rows[n]["登录名"].ToString()) > 0)
                         {
                             Ds.Tables["all"].Rows[n]["错误提示"] = Ds.Tables["all"].Rows[n]["错误提示"].ToString() + "登录名有重复 ";
                         }
                     }
-                    if (Ds.Tables["all"].Columns.Contains("智能卡"))
+                    if (Ds.Tables["all"].Columns.Contains("智能卡") && !string.IsNullOrWhiteSpace(Ds.Tables["all"].Rows[n]["智能卡"].ToString()))
                     {
                         if (this.DuplicateCheck(Ds.Tables["all"].Rows[n]["智能卡"].ToString()) > 0)
                         {
                             Ds.Tables["all"].Rows[n]["错误提示"] = Ds.Tables["all"].Rows[n]["错误提示"].ToString() + "智能卡有重复 ";
                         }
                     }
-                    if (Ds.Tables["all"].Columns.Contains("电话"))
+                    if (Ds.Tables["all"].Columns.Contains("电话") && !string.IsNullOrWhiteSpace(Ds.Tables["all"].Rows[n]["电话"].ToString()))
                     {
                         if (this.DuplicateCheck(Ds.Tables["all"].Rows[n]["电话"].ToString()) > 0)
                         {
                             Ds.Tables["all"].Rows[n]["错误提示"] = Ds.Tables["all"].Rows[n]["错误提示"].ToString() + "电话有重复 ";
                         }
                     }
-                    if (Ds.Tables["all"].Columns.Contains("邮箱"))
+                    if (Ds.Tables["all"].Columns.Contains("邮箱") && !string.IsNullOrWhiteSpace(Ds.Tables["all"].Rows[n]["邮箱"].ToString()))
                     {
                         if (this.DuplicateCheck(Ds.Tables["all"].Rows[n]["邮箱"].ToString()) > 0)
                         {
@@ -1155,6 +1155,14 @@ namespace LS.DAL_SQL
                     }
                     else if (Ds.Tables["all"].Columns.Contains("密码") && Ds.Tables["all"].Columns.Contains("姓名") && Ds.Tables["all"].Columns.Contains("所属机构"))
                     {
+                        if (Ds.Tables["all"].Columns.Contains("登录名"))
+                        {
+                            strLoginName = Ds.Tables["all"].Rows[n]["登录名"].ToString();
+                        }
+                        if (Ds.Tables["all"].Columns.Contains("智能卡"))
+                        {
+                            strCardid = Ds.Tables["all"].Rows[n]["智能卡"].ToString();
+                        }
                         if (Ds.Tables["all"].Columns.Contains("电话"))
                         {
                             strTel = Ds.Tables["all"].Rows[n]["电话"].ToString();
@@ -1167,6 +1175,11 @@ namespace LS.DAL_SQL
                                       Ds.Tables["all"].Rows[n]["密码"].ToString(), strCardid,
                                       Ds.Tables["all"].Rows[n]["姓名"].ToString(),
                                       Ds.Tables["all"].Rows[n]["所属机构"].ToString(), strPost, strTel, strEmail, "正常", strLoginSelect);
+                        if (trinfo.StrException != null)
+                        {
+                            Ds.Tables["all"].Rows[n]["错误提示"] = trinfo.StrException;
+                            ErrorTable.ImportRow(Ds.Tables["all"].Rows[n]);
+                        }
                     }
                     else
                     {
