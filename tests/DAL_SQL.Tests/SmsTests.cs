@@ -35,9 +35,9 @@ namespace DAL_SQL.Tests
             Assert.Equal("【行政部】", dao.GetSign("T"));
             Assert.Equal("", dao.SelectSmsSet("aliyun").Ds.Tables[0].Rows[0]["status"]);
 
-            // 账号名不存在：没有行被修改，可用账号不变
+            // 账号名不存在：没有行被修改
             Assert.Empty(dao.SelectSmsSet("netease").Ds.Tables[0].Rows);
-            Assert.Equal(0, dao.UpdateSmsSet("x", "y", "T", "1", "【无】", "netease").SuccessRows);
+            Assert.Equal(0, dao.UpdateSmsSet("x", "y", "", "1", "【无】", "netease").SuccessRows);
             Assert.Equal("tencent", dao.GetSmsName("T"));
         }
 

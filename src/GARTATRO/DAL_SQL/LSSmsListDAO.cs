@@ -126,9 +126,7 @@ namespace GARTATRO.DAL_SQL
                     {
                         SqlCommand Delcmd = cn.CreateCommand();
                         Delcmd.CommandType = CommandType.Text;
-                        // 只在该账号存在时取消原可用账号
-                        Delcmd.CommandText = "UPDATE ls_smslist SET status='' WHERE EXISTS (SELECT 1 FROM ls_smslist WHERE smsname=@smsname)";
-                        Delcmd.Parameters.AddWithValue("@smsname", SmsName);
+                        Delcmd.CommandText = "UPDATE ls_smslist SET status='' ";
                         Delcmd.ExecuteNonQuery();
                     }
                     trinfo.SuccessRows = cmd.ExecuteNonQuery();
