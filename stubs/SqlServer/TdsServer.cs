@@ -9,7 +9,6 @@ using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Numerics;
 using System.Text;
 using System.Threading;
 
@@ -25,12 +24,6 @@ namespace SqlServerStandIn
         private TcpListener listener;
         private Thread acceptThread;
         private int lastSpid = 50;
-
-        static TdsServer()
-        {
-            // varchar parameters come in the server collation's ANSI code page (936)
-            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
-        }
 
         public TdsServer(string dataFolder)
         {
@@ -133,14 +126,13 @@ namespace SqlServerStandIn
             private const ushort DoneMore = 0x01, DoneError = 0x02, DoneCount = 0x10, DoneAttention = 0x20, CurCmdSelect = 0xC1;
 
             // data types (MS-TDS 2.2.5.4)
-            private const byte IntN = 0x26, DateTime2N = 0x2A, BitN = 0x68, DecimalN = 0x6A, NumericN = 0x6C, FltN = 0x6D;
-            private const byte DateTimeN = 0x6F, BigVarChar = 0xA7, NVarChar = 0xE7;
+            private const byte IntN = 0x26, FltN = 0x6D;
+            private const byte DateTimeN = 0x6F, NVarChar = 0xE7;
 
             private const int ProcIdExecuteSql = 10, NVarCharMaxBytes = 8000;
 
             // LCID 0x0804 (Chinese, PRC), ignore case, kana and width, version 0, sort id 0: like Chinese_PRC_CI_AS
             private static readonly byte[] Collation = { 0x04, 0x08, 0xD0, 0x00, 0x00 };
-            private static readonly Encoding Ansi = Encoding.GetEncoding(936);
             private static readonly DateTime SqlEpoch = new DateTime(1900, 1, 1);
 
             private readonly NetworkStream stream;
@@ -541,78 +533,39 @@ namespace SqlServerStandIn
                 }
             }
 
-            /// <summary>Reads one RPC parameter's TYPE_INFO and value; NULL gives null.</summary>
+            /// <summary>Reads one RPC parameter's TYPE_INFO and value (the types the library sends); NULL gives null.</summary>
             private static object ReadValue(BinaryReader reader)
             {
                 byte type = reader.ReadByte();
-                if (type == NVarChar || type == BigVarChar)
+                if (type == NVarChar)
                 {
                     int maxLength = reader.ReadUInt16();
                     reader.ReadBytes(5);
                     byte[] text = maxLength == 0xFFFF ? ReadPlp(reader) : ReadUShortBytes(reader);
-                    return text == null ? null : type == NVarChar ? Encoding.Unicode.GetString(text) : Ansi.GetString(text);
+                    return text == null ? null : Encoding.Unicode.GetString(text);
                 }
 
-                int scale = 0;
-                if (type == DecimalN || type == NumericN)
-                {
-                    reader.ReadBytes(2);
-                    scale = reader.ReadByte();
-                }
-                else if (type == DateTime2N)
-                {
-                    scale = reader.ReadByte();
-                }
-                else if (type == IntN || type == BitN || type == FltN || type == DateTimeN)
-                {
-                    reader.ReadByte();
-                }
-                else
+                if (type != IntN && type != DateTimeN)
                 {
                     throw new NotSupportedException("RPC parameter type 0x" + type.ToString("X2"));
                 }
 
+                reader.ReadByte();
                 int length = reader.ReadByte();
                 if (length == 0)
                 {
                     return null;
                 }
 
-                switch (type)
+                if (type == IntN)
                 {
-                    case IntN:
-                    case BitN:
-                        return length == 1 ? (int)reader.ReadByte() : length == 2 ? (int)reader.ReadInt16()
-                            : length == 4 ? reader.ReadInt32() : (object)reader.ReadInt64();
-                    case FltN:
-                        return length == 4 ? reader.ReadSingle() : reader.ReadDouble();
-                    case DateTimeN:
-                        if (length == 4)
-                        {
-                            // smalldatetime: days, minutes
-                            return SqlEpoch.AddDays(reader.ReadUInt16()).AddMinutes(reader.ReadUInt16());
-                        }
-
-                        // datetime: days since 1900-01-01, 1/300 seconds since midnight
-                        DateTime day = SqlEpoch.AddDays(reader.ReadInt32());
-                        return day.AddMilliseconds((long)(reader.ReadUInt32() / 0.3 + 0.5));
-                    case DateTime2N:
-                        // time in 10^-scale seconds (length - 3 bytes), then days since 0001-01-01 (3 bytes)
-                        byte[] b = reader.ReadBytes(length);
-                        long time = 0;
-                        for (int i = length - 4; i >= 0; i--)
-                        {
-                            time = (time << 8) | b[i];
-                        }
-
-                        int days = b[length - 3] | (b[length - 2] << 8) | (b[length - 1] << 16);
-                        return DateTime.MinValue.AddDays(days).AddTicks(time * (long)Math.Pow(10, 7 - scale));
-                    default:
-                        // decimal: sign (1 = positive), then the magnitude, little-endian
-                        bool positive = reader.ReadByte() == 1;
-                        double magnitude = (double)new BigInteger(reader.ReadBytes(length - 1), true) / Math.Pow(10, scale);
-                        return positive ? magnitude : -magnitude;
+                    return length == 1 ? (int)reader.ReadByte() : length == 2 ? (int)reader.ReadInt16()
+                        : length == 4 ? reader.ReadInt32() : (object)reader.ReadInt64();
                 }
+
+                // datetime: days since 1900-01-01, 1/300 seconds since midnight
+                DateTime day = SqlEpoch.AddDays(reader.ReadInt32());
+                return day.AddMilliseconds((long)(reader.ReadUInt32() / 0.3 + 0.5));
             }
 
             private static string ReadChars(BinaryReader reader, int count)
