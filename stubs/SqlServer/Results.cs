@@ -1,3 +1,5 @@
+// Part of the stand-in for Microsoft SQL Server (not the real server): the result sets, columns, rows and errors
+// it sends back to the library.
 using System;
 using System.Collections.Generic;
 
