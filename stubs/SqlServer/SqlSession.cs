@@ -24,6 +24,7 @@ namespace SqlServerStandIn
             new Dictionary<string, List<ColumnInfo>>(StringComparer.OrdinalIgnoreCase);
 
         private SqliteConnection connection;
+        private bool inTransaction;
 
         public SqlSession(string dataFolder, string database)
         {
@@ -37,6 +38,11 @@ namespace SqlServerStandIn
         /// <summary>Reset-connection: back to the login database.</summary>
         public void Reset()
         {
+            if (inTransaction)
+            {
+                Transaction("ROLLBACK");
+            }
+
             if (!string.Equals(Database, loginDatabase, StringComparison.Ordinal))
             {
                 Use(loginDatabase);
@@ -81,6 +87,18 @@ namespace SqlServerStandIn
         public void Dispose()
         {
             connection?.Dispose();
+        }
+
+        /// <summary>The session's local transaction on its database: BEGIN, COMMIT or ROLLBACK.</summary>
+        public void Transaction(string statement)
+        {
+            using (SqliteCommand cmd = connection.CreateCommand())
+            {
+                cmd.CommandText = statement;
+                cmd.ExecuteNonQuery();
+            }
+
+            inTransaction = statement == "BEGIN";
         }
 
         private void Use(string database)

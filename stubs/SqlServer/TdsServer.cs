@@ -1,7 +1,7 @@
 // This is a stand-in for Microsoft SQL Server, not the real server: a small TDS server over SQLite for the
 // library's tests and example. It speaks the part of the TDS protocol ([MS-TDS], TDS 7.4, no TLS) that
-// System.Data.SqlClient uses: PRELOGIN, LOGIN7, SQL batches, RPC sp_executesql and attention; the statements
-// themselves are run by SqlSession.
+// System.Data.SqlClient uses: PRELOGIN, LOGIN7, SQL batches, RPC sp_executesql, local transactions and attention;
+// the statements themselves are run by SqlSession.
 
 using System;
 using System.Collections.Generic;
@@ -115,7 +115,7 @@ namespace SqlServerStandIn
         private sealed class Connection
         {
             // packet types and status bits (MS-TDS 2.2.3.1)
-            private const byte SqlBatch = 0x01, Rpc = 0x03, TabularResult = 0x04, Attention = 0x06, Login7 = 0x10, PreLogin = 0x12;
+            private const byte SqlBatch = 0x01, Rpc = 0x03, TabularResult = 0x04, Attention = 0x06, TransactionManager = 0x0E, Login7 = 0x10, PreLogin = 0x12;
             private const byte StatusEom = 0x01, StatusIgnore = 0x02, StatusReset = 0x08, StatusResetSkipTran = 0x10;
 
             // tokens (MS-TDS 2.2.7)
@@ -140,6 +140,8 @@ namespace SqlServerStandIn
             private readonly int spid;
             private int packetSize = 4096;
             private SqlSession session;
+            private byte[] transactionDescriptor = new byte[8];
+            private int transactionCount;
             private MemoryStream reply;
             private BinaryWriter writer;
 
@@ -212,6 +214,9 @@ namespace SqlServerStandIn
                             break;
                         case Rpc:
                             ExecuteRpc(message);
+                            break;
+                        case TransactionManager:
+                            Transaction(message);
                             break;
                         case Attention:
                             WriteDone(DoneToken, DoneAttention, 0, 0);
@@ -597,6 +602,33 @@ namespace SqlServerStandIn
                 return value.ToArray();
             }
 
+            /// <summary>
+            /// Transaction manager request (ALL_HEADERS, then the request type): TM_BEGIN_XACT (5), TM_COMMIT_XACT (7)
+            /// and TM_ROLLBACK_XACT (8), answered with the ENVCHANGE that hands out or ends the transaction descriptor.
+            /// </summary>
+            private void Transaction(byte[] message)
+            {
+                ushort request = BitConverter.ToUInt16(message, BitConverter.ToInt32(message, 0));
+                byte[] none = new byte[0];
+                switch (request)
+                {
+                    case 5:
+                        session.Transaction("BEGIN");
+                        transactionDescriptor = BitConverter.GetBytes(((long)spid << 32) + ++transactionCount);
+                        WriteEnvChange(8, transactionDescriptor, none);
+                        break;
+                    case 7:
+                    case 8:
+                        session.Transaction(request == 7 ? "COMMIT" : "ROLLBACK");
+                        WriteEnvChange((byte)(request == 7 ? 9 : 10), none, transactionDescriptor);
+                        break;
+                    default:
+                        throw new NotSupportedException("transaction manager request " + request);
+                }
+
+                WriteDone(DoneToken, 0, 0, 0);
+            }
+
             private void WriteDone(byte token, ushort status, ushort curCmd, long count)
             {
                 writer.Write(token);
@@ -630,6 +662,17 @@ namespace SqlServerStandIn
                 writer.Write(type);
                 WriteBVarChar(newValue);
                 WriteBVarChar(oldValue);
+            }
+
+            private void WriteEnvChange(byte type, byte[] newValue, byte[] oldValue)
+            {
+                writer.Write(EnvChangeToken);
+                writer.Write((ushort)(1 + 1 + newValue.Length + 1 + oldValue.Length));
+                writer.Write(type);
+                writer.Write((byte)newValue.Length);
+                writer.Write(newValue);
+                writer.Write((byte)oldValue.Length);
+                writer.Write(oldValue);
             }
 
             private void WriteBVarChar(string value)

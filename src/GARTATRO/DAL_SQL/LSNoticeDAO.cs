@@ -74,12 +74,11 @@ namespace GARTATRO.DAL_SQL
                 {
                     Attachment = obj.ToString();
                 }
-                // The close is skipped when an exception is thrown, and the connection is not
-                // disposed here.
                 connection.Close();
             }
             catch (Exception e)
             {
+                connection.Close();
                 exlog.InsException("LSNoticeDAO.cs GetAttachment", e.Message);
                 return Attachment;
             }

@@ -358,7 +358,10 @@ namespace GARTATRO.DAL_SQL
                     }
                     cn.Close();
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    Exlog.InsException("LSPublicClassDAO.cs ExistTable", ex.Message);
+                }
 
             }
 
@@ -422,8 +425,9 @@ namespace GARTATRO.DAL_SQL
                     }
                     cn.Close();
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Exlog.InsException("LSPublicClassDAO.cs ExistValue", ex.Message);
                 }
             }
             return bln;

@@ -122,14 +122,25 @@ namespace GARTATRO.DAL_SQL
                     {
                         cn.Open();
                     }
+                    // 取消原可用账号与修改本账号在同一事务中：本账号不存在时原可用账号不变
+                    cmd.Transaction = cn.BeginTransaction();
                     if (Status == "T")
                     {
                         SqlCommand Delcmd = cn.CreateCommand();
+                        Delcmd.Transaction = cmd.Transaction;
                         Delcmd.CommandType = CommandType.Text;
                         Delcmd.CommandText = "UPDATE ls_smslist SET status='' ";
                         Delcmd.ExecuteNonQuery();
                     }
                     trinfo.SuccessRows = cmd.ExecuteNonQuery();
+                    if (trinfo.SuccessRows > 0)
+                    {
+                        cmd.Transaction.Commit();
+                    }
+                    else
+                    {
+                        cmd.Transaction.Rollback();
+                    }
                 }
                 catch (Exception ex)
                 {
