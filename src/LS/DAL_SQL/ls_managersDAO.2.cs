@@ -44,7 +44,7 @@ namespace LS.DAL_SQL
 
                 if (ds.Tables[0].Rows.Count == 1)
                 {
-                    if (ds.Tables[0].Rows[0]["zhuangtai"].ToString() != "正常")
+                    if (ds.Tables[0].Rows[0]["zhuangtai"].ToString() == "禁用")
                     {
                         dsinfo = managerlogDAO.selectmanagerlog_ManagerLoginName(UserName);
                         //7>>
@@ -75,6 +75,7 @@ namespace LS.DAL_SQL
                                     inlsinfo.nException = 1;
                                     return inlsinfo;
                                 }
+                                ds.Tables[0].Rows[0]["zhuangtai"] = "正常";
                                 //9<<
 
                             }
@@ -174,6 +175,7 @@ namespace LS.DAL_SQL
         public datasetinfo selectmanager(int nid)
         {
             //-3>>
+            dsinfo = new datasetinfo();
             dsinfo.nException = -1;
             // ------------------------
             using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
@@ -205,6 +207,7 @@ namespace LS.DAL_SQL
         public datasetinfo selectmanager_loginname(string strLoginName)
         {
             //-3>>
+            dsinfo = new datasetinfo();
             dsinfo.nException = -1;
             // ------------------------
             using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
@@ -240,6 +243,7 @@ namespace LS.DAL_SQL
         public transitinfo selectconn()
         {
             //-3>>
+            trinfo = new transitinfo();
             trinfo.nException = -1;
             // ------------------------
             using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
@@ -273,6 +277,7 @@ namespace LS.DAL_SQL
         public transitinfo selectconn(string strLoginId,string strLoginName)
         {
             //-3>> 
+            trinfo = new transitinfo();
             trinfo.nException = -1;
             trinfo.rowscount = 0;
             // ------------------------
@@ -309,6 +314,7 @@ namespace LS.DAL_SQL
         public transitinfo selectconn(int nid, string strLoginId, string strLoginName)
         {
             //-3>> 
+            trinfo = new transitinfo();
             trinfo.nException = -1;
             trinfo.rowscount = 0;
             // ------------------------
@@ -344,6 +350,7 @@ namespace LS.DAL_SQL
         public datasetinfo selectManagerRank()
         {
             //-3>>
+            dsinfo = new datasetinfo();
             dsinfo.nException = -1;
             using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
             {
@@ -374,6 +381,7 @@ namespace LS.DAL_SQL
         public transitinfo delmanager(int nid)
         {
             //-3>>
+            trinfo = new transitinfo();
             trinfo.nException = -1;
             trinfo.rowsnum = -1;
             // ------------------------
@@ -408,6 +416,7 @@ namespace LS.DAL_SQL
         public transitinfo updatemanager(int nid, string strPassword)
         {
             //-3>> 
+            trinfo = new transitinfo();
             trinfo.nException = -1;
             trinfo.rowsnum = -1;
             // ------------------------
@@ -444,6 +453,7 @@ namespace LS.DAL_SQL
         public transitinfo updatemanager(int nid, string strLoginName, string strManagerName, string strManagerId, string strRank, string strZhuangtai)
         {
             //-3>> 
+            trinfo = new transitinfo();
             trinfo.nException = -1;
             trinfo.rowsnum = -1;
             // ------------------------
@@ -485,6 +495,7 @@ namespace LS.DAL_SQL
         public transitinfo insmanager(string strLoginName, string strPassword, string strManagerName, string strManagerId, string strRank, string strZhuangtai)
         {
             //-3>>
+            trinfo = new transitinfo();
             trinfo.nException = -1;
             trinfo.rowsnum = -1;
             // ------------------------
@@ -524,6 +535,7 @@ namespace LS.DAL_SQL
         public transitinfo delmanager_zhengjian(string strZhengjian)
         {
             //-3>>
+            trinfo = new transitinfo();
             trinfo.nException = -1;
             trinfo.rowsnum = -1;
             // ------------------------
@@ -558,6 +570,7 @@ namespace LS.DAL_SQL
         public datasetinfo selectmanager_staff(string strStaff)
         {
             //-3>>
+            dsinfo = new datasetinfo();
             dsinfo.nException = -1;
             using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
             {

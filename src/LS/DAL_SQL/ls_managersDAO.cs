@@ -61,7 +61,7 @@ namespace LS.DAL_SQL
                     if (ds.Tables[0].Rows.Count == 1)
                     {
 
-                        if (ds.Tables[0].Rows[0]["zhuangtai"].ToString() != "正常")
+                        if (ds.Tables[0].Rows[0]["zhuangtai"].ToString() == "禁用")
                         {
                             //Ststart:登录时间三小时内禁止登录
                             dsinfo = managerlogDAO.selectmanagerlog_ManagerLoginName(UserName);
@@ -93,6 +93,7 @@ namespace LS.DAL_SQL
                                         lsinfo.nException = 1; 
                                         return lsinfo;
                                     }
+                                    ds.Tables[0].Rows[0]["zhuangtai"] = "正常";
                                 }
                             }
                             //End:登录时间三小时内禁止登录

@@ -202,6 +202,11 @@ namespace LS.DAL_SQL
                         strLock = "未锁";
                         strLoginSelect = "全部允许";
                         trinfo=selectconn_strloginid(ds.Tables["all"].Rows[k]["证件号"].ToString());
+                        if (trinfo.nException > 0)
+                        {
+                            dsinfo.nException = 1;
+                            return dsinfo;
+                        }
 
                         int rowscount = trinfo.rowscount;
 
@@ -384,7 +389,12 @@ namespace LS.DAL_SQL
                                     catch (Exception ex)
                                     {
                                         exlog.insexception("ls_staffDAO.cs insstaff", ex.Message);
+                                        dtNoconn.ImportRow(ds.Tables["all"].Rows[k]);
                                     }
+                                }
+                                else
+                                {
+                                    dtNoconn.ImportRow(ds.Tables["all"].Rows[k]);
                                 }
                             }
                             else
@@ -985,11 +995,12 @@ namespace LS.DAL_SQL
                                     return objlogininfo;
                                 }
                                 int inum = updatezhuangtai_true(ds.Tables[0].Rows[0]["证件号"].ToString());
-                                if (trinfo.nException > 0)
+                                if (inum > 0)
                                 {
                                     objlogininfo.nException = 1;
                                     return objlogininfo;
                                 }
+                                ds.Tables[0].Rows[0]["帐号状态"] = "正常";
                             }
                         }
                     }
@@ -1173,6 +1184,7 @@ namespace LS.DAL_SQL
         /// <returns>数据集</returns>
         public datasetinfo selectstaff_Conditions(int nStar, int Record_Per_Page, string strConditions)
         {
+            dsinfo.nException = -1;
             using (SqlConnection objSqlConnection = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
             {
                 string strsql = "select TOP " + Record_Per_Page + "  * from [ls_staff] where " + strConditions + " AND ( id not in (select TOP " + nStar + " id from ls_staff where " + strConditions + " Order by id desc)) order by id desc";   

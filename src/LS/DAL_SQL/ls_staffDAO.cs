@@ -221,6 +221,9 @@ namespace LS.DAL_SQL
             DataTable dtWrong = ds.Tables["all"].Clone();
             for (int i = 0; i < ds.Tables["all"].Rows.Count; i++)
             {
+                str_Post = "员工";
+                str_State = "正常";
+                str_LoginSelect = "全部允许";
                 if (ds.Tables["all"].Columns.Contains("登录名"))
                 {
                     str_LoginId = ds.Tables["all"].Rows[i]["登录名"].ToString();
@@ -239,13 +242,21 @@ namespace LS.DAL_SQL
             #region  添加用户
                 if (trinfo.rowscount > 0)//登录名和卡号----重复，错误
                 {
-                    ds.Tables["all"].Rows[i]["登录选择"] = "登录名或卡号有重复";
+                    if (dtWrong.Columns.Contains("登录选择"))
+                    {
+                        ds.Tables["all"].Rows[i]["登录选择"] = "登录名或卡号有重复";
+                    }
                     dtWrong.ImportRow(ds.Tables["all"].Rows[i]);
                 }
                 else
                 {
                     strBuilder.Clear();
                     trinfo = selectconn_strloginid(ds.Tables["all"].Rows[i]["证件号"].ToString());//查询身份证号数量
+                    if (trinfo.strException != null)
+                    {
+                        dsinfo.strException = trinfo.strException;
+                        return dsinfo;
+                    }
                     int nid = trinfo.rowscount;
                     if (nid > 0)//用户存在
                     {
@@ -316,6 +327,14 @@ namespace LS.DAL_SQL
                             }
                             trinfo = insstaff(ds.Tables["all"].Rows[i]["证件号"].ToString(), str_LoginId, ds.Tables["all"].Rows[i]["密码"].ToString(), str_Card, ds.Tables["all"].Rows[i]["姓名"].ToString(),
                                 ds.Tables["all"].Rows[i]["主管部门"].ToString(), ds.Tables["all"].Rows[i]["单位"].ToString(), str_Post, str_Tel, str_Email, str_State, str_LoginSelect);
+                            if (trinfo.strException != null)
+                            {
+                                if (dtWrong.Columns.Contains("登录选择"))
+                                {
+                                    ds.Tables["all"].Rows[i]["登录选择"] = trinfo.strException;
+                                }
+                                dtWrong.ImportRow(ds.Tables["all"].Rows[i]);
+                            }
                         }
                         else
                         {
@@ -522,7 +541,7 @@ namespace LS.DAL_SQL
             else
             {
                 if (strIndustry != "")
-                    strBuilder.Append("AND [主管部门]=@strIndustry");
+                    strBuilder.Append(" AND [主管部门]=@strIndustry");
             }
             string comlingstr = "select * from [ls_staff] where " + strBuilder.ToString() + " order by id desc";
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
@@ -909,6 +928,7 @@ namespace LS.DAL_SQL
                                     logminfo.nException = 1;
                                     return logminfo;
                                 }
+                                userDataSet.Tables[0].Rows[0]["帐号状态"] = "正常";
                             }
                         }
                     }
