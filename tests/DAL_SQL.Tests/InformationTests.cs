@@ -95,6 +95,8 @@ namespace DAL_SQL.Tests
             // 不存在的数据库：不生成备份文件
             string missing = dao.DataBack("nosuchdb", folder);
             Assert.False(File.Exists(folder + missing));
+            // 目录不存在：备份失败，不返回文件名
+            Assert.Equal("", dao.DataBack(name, folder + "nosuchdir" + Path.DirectorySeparatorChar));
         }
     }
 }

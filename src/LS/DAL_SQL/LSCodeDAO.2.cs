@@ -55,7 +55,7 @@ namespace LS.DAL_SQL
         public DataSetInfo SelectCode(string CodeType)
         {
             dsinfo = new DataSetInfo();
-            SqlConnection conn = new SqlConnection(configstringDAO.DecryptLsString());
+            using SqlConnection conn = new SqlConnection(configstringDAO.DecryptLsString());
             SqlCommand cmd = conn.CreateCommand();
             cmd.CommandText = "select * from [ls_code] WHERE codetype=@codetype";
             cmd.Parameters.AddWithValue("@codetype", CodeType);

@@ -467,9 +467,8 @@ namespace LS.DAL_SQL
             {
                 cnn.Close();//关闭数据库
             }
-            // The file name is returned even when the backup failed, so a returned name does not
-            // prove the file exists.
-            return datebase;
+            // An empty string means the backup failed, as in GetDataName.
+            return string.Empty;
         }
         /// <summary>
         /// 查询护士默认界面生成

@@ -23,9 +23,9 @@ namespace LS.DAL_SQL
             {
                 SqlCommand cmd = conn.CreateCommand();
                 cmd.CommandType = CommandType.Text;
-                // The time is stored as text from DateTime.Now.ToString(). delexception compares
-                // against the same kind of text, so both must use the same culture.
-                cmd.CommandText = "INSERT INTO ls_exception (time,files,exceptions) VALUES ('" + System.DateTime.Now.ToString() + "',@files,@exceptions)";
+                // The time is passed as a datetime value, as is delexception's cutoff.
+                cmd.CommandText = "INSERT INTO ls_exception (time,files,exceptions) VALUES (@time,@files,@exceptions)";
+                cmd.Parameters.AddWithValue("@time", System.DateTime.Now);
                 cmd.Parameters.AddWithValue("@files", files);
                 cmd.Parameters.AddWithValue("@exceptions", exceptions);
                 try
@@ -53,11 +53,10 @@ namespace LS.DAL_SQL
             {
                 SqlCommand cmd = conn.CreateCommand();
                 cmd.CommandType = CommandType.Text;
-                // Entries older than one month from now are removed. The cutoff is inlined through
-                // implicit DateTime formatting. How that compares with the stored time depends on
-                // the column type: if the column is text, the comparison is made on the strings,
-                // not the dates.
-                cmd.CommandText = "DELETE ls_exception WHERE time<'"+System.DateTime.Now.AddMonths(-1)+"'";
+                // Entries older than one month from now are removed. The cutoff is passed as a
+                // datetime value.
+                cmd.CommandText = "DELETE ls_exception WHERE time<@time";
+                cmd.Parameters.AddWithValue("@time", System.DateTime.Now.AddMonths(-1));
                 try
                 {
                     if (conn.State == System.Data.ConnectionState.Closed)

@@ -9,6 +9,7 @@ namespace LS.DAL_SQL
 {
     public class ls_exception
     {
+        ls_configstring configstringDAO = new ls_configstring();
         datasetinfo dsinfo = new datasetinfo();
         transitinfo trinfo = new transitinfo();
 
@@ -19,11 +20,12 @@ namespace LS.DAL_SQL
         /// <param name="exceptions">异常描述</param>
         public void insexception(string files, string exceptions)
         {
-            using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
+            using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
             {
                 SqlCommand comm = conn.CreateCommand();
                 comm.CommandType = CommandType.Text;
-                comm.CommandText = "INSERT INTO ls_exception (time,files,exceptions) VALUES ('" + System.DateTime.Now.ToString() + "',@files,@exceptions)";
+                comm.CommandText = "INSERT INTO ls_exception (time,files,exceptions) VALUES (@time,@files,@exceptions)";
+                comm.Parameters.AddWithValue("@time", System.DateTime.Now);
                 comm.Parameters.AddWithValue("@files", files);
                 comm.Parameters.AddWithValue("@exceptions", exceptions);
                 try
@@ -44,11 +46,12 @@ namespace LS.DAL_SQL
         public transitinfo delexception()
         {
             trinfo = new transitinfo();
-            using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
+            using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
             {
                 SqlCommand comm = conn.CreateCommand();
                 comm.CommandType = CommandType.Text;
-                comm.CommandText = "DELETE ls_exception WHERE time<'" + DateTime.Now.AddMonths(-1) + "'";
+                comm.CommandText = "DELETE ls_exception WHERE time<@time";
+                comm.Parameters.AddWithValue("@time", DateTime.Now.AddMonths(-1));
 
                 try
                 {
@@ -72,13 +75,13 @@ namespace LS.DAL_SQL
         /// <returns>成功/失败</returns>
         public datasetinfo selectexception()
         {
-            using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
+            using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
             {
                 dsinfo = new datasetinfo();
                 SqlDataAdapter da = new SqlDataAdapter();
                 DataSet ds = new DataSet();
                 SqlCommand comm = conn.CreateCommand();
-                comm.CommandText = "select  * from ls_stafflog  Order by id  desc";
+                comm.CommandText = "select  * from ls_exception  Order by id  desc";
                 da.SelectCommand = comm;
                 try
                 {

@@ -193,9 +193,10 @@ namespace LS.DAL_SQL
             {
                 SqlCommand cmd = conn.CreateCommand();
                 cmd.CommandType = CommandType.Text;
-                // The reply time is inlined as culture-formatted text. The reply fields overwrite
-                // any earlier reply on that message.
-                cmd.CommandText = "UPDATE ls_guestbook SET [回复时间]='" + System.DateTime.Now.ToString() + "',[回复内容]=@content,[回复人]=@managename ,[回复人证件号]= @managezhengjian where id=@id";
+                // The reply time is passed as a datetime value. The reply fields overwrite any
+                // earlier reply on that message.
+                cmd.CommandText = "UPDATE ls_guestbook SET [回复时间]=@replytime,[回复内容]=@content,[回复人]=@managename ,[回复人证件号]= @managezhengjian where id=@id";
+                cmd.Parameters.AddWithValue("@replytime", System.DateTime.Now);
                 cmd.Parameters.AddWithValue("@id", id);
                 cmd.Parameters.AddWithValue("@content", strContent);
                 cmd.Parameters.AddWithValue("@managename", strManageName);
@@ -272,9 +273,8 @@ namespace LS.DAL_SQL
                 cmd.Parameters.AddWithValue("@strZhengjian", strZhengjian);
                 cmd.Parameters.AddWithValue("@strName", strName);
                 cmd.Parameters.AddWithValue("@department", strDepartment);
-                // The time here is sent as a parameter, but it is still the culture-formatted
-                // string from ToString, not a DateTime value.
-                cmd.Parameters.AddWithValue("@guestbooktime", System.DateTime.Now.ToString());
+                // The time is sent as a DateTime value.
+                cmd.Parameters.AddWithValue("@guestbooktime", System.DateTime.Now);
                 cmd.Parameters.AddWithValue("@strNeirong", strNeirong);
                 try
                 {
@@ -299,7 +299,7 @@ namespace LS.DAL_SQL
         public transitinfo selectrowscount_department(string strDepartment)
         {
             trinfo.nException = -1;
-            SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString));
+            using SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString));
             SqlCommand cmd = conn.CreateCommand();
             // This count matches selectguestbook_department's exact-department filter.
             cmd.CommandText = "select count(*) from ls_guestbook where department=@department  ";

@@ -212,8 +212,8 @@ namespace LS.DAL_SQL
                 SqlCommand cmd = cn.CreateCommand();
                 cmd.CommandType = CommandType.Text;                
                 cmd.CommandText = "UPDATE ls_guestbook SET [回复时间]=@replytime,[回复内容]=@content,[回复人]=@managename ,[回复人证件号]= @managezhengjian where id=@id";
-                // The reply time is stored as text in the current culture's default format.
-                cmd.Parameters.AddWithValue("@replytime", DateTime.Now.ToString());
+                // The reply time is passed as a datetime value.
+                cmd.Parameters.AddWithValue("@replytime", DateTime.Now);
                 cmd.Parameters.AddWithValue("@id", id);
                 cmd.Parameters.AddWithValue("@content", strContent);
                 cmd.Parameters.AddWithValue("@managename", strManageName);
@@ -306,8 +306,8 @@ namespace LS.DAL_SQL
                 cmd.Parameters.AddWithValue("@strName", strName);
                 cmd.Parameters.AddWithValue("@industry", strIndustry);
                 cmd.Parameters.AddWithValue("@department", strDepartment);
-                // The message time is stored as text in local time.
-                cmd.Parameters.AddWithValue("@guestbooktime", DateTime.Now.ToString());
+                // The message time is passed as a datetime value in local time.
+                cmd.Parameters.AddWithValue("@guestbooktime", DateTime.Now);
                 cmd.Parameters.AddWithValue("@strNeirong", strNeirong);
                 try
                 {

@@ -60,15 +60,13 @@ namespace LS.DAL_SQL
             {//初始化SQL查询
                 // The old name is read before any update so the department and staff rows still
                 // carrying it can be matched; reading it afterwards would return the new name and
-                // match nothing.
+                // match nothing. No row with this id is reported as nException = 1 too.
                 dsinfo = this.selectIndustry(nId);
-                if (dsinfo.nException > 0)
+                if (dsinfo.nException > 0 || dsinfo.ds.Tables[0].Rows.Count == 0)
                 {
                     trinfo.nException = 1;
                     return trinfo;
                 }
-                // If no row has this id, Rows[0] throws here, outside any try, so the caller gets
-                // an exception instead of nException = 1.
                 string oldindustry = dsinfo.ds.Tables[0].Rows[0]["industry"].ToString();
 
                 SqlCommand cmdindustry;//行业更改

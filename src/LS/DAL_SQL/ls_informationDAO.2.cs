@@ -51,9 +51,8 @@ namespace LS.DAL_SQL
         }
 
         /// <summary>
-        /// Stamps every row with the current local time. The time is passed as text in the server's
-        /// culture format, so the column's type decides how it is parsed. Failures are only logged;
-        /// the caller gets no signal.
+        /// Stamps every row with the current local time, passed as a datetime value. Failures are
+        /// only logged; the caller gets no signal.
         /// </summary>
         public void updateinformation_updatetime()
         {
@@ -61,7 +60,7 @@ namespace LS.DAL_SQL
             {
                 SqlCommand cmd = conn.CreateCommand();
                 cmd.CommandText = "UPDATE [ls_information] SET  updatetime =@updatetime";
-                cmd.Parameters.AddWithValue("@updatetime", DateTime.Now.ToString());
+                cmd.Parameters.AddWithValue("@updatetime", DateTime.Now);
                 try
                 {
                     if (conn.State == ConnectionState.Closed)
@@ -276,14 +275,16 @@ namespace LS.DAL_SQL
         }
 
         /// <summary>
-        /// Ends every session connected to the named database so a restore can get exclusive
-        /// access. Run it before restore. Any error stops the loop and is dropped without logging.
+        /// Ends every other session connected to the named database so a restore can get exclusive
+        /// access; its own session (@@spid, which the pool hands back for the KILLs) cannot be
+        /// killed and is left out. Run it before restore. Any error stops the loop and is dropped
+        /// without logging.
         /// </summary>
         public void killsqid(string strDateName)
         {
             using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
             {
-                string strSql = "select spid   from   master..sysprocesses   where  dbid=db_id(@dataname) ";
+                string strSql = "select spid   from   master..sysprocesses   where  dbid=db_id(@dataname) and spid<>@@spid ";
                 SqlDataAdapter adapter = new SqlDataAdapter(strSql, conn);
                 adapter.SelectCommand.Parameters.AddWithValue("@dataname", strDateName);
                 DataSet ds = new DataSet();

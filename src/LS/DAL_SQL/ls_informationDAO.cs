@@ -60,9 +60,8 @@ namespace LS.DAL_SQL
                 SqlCommand cmd = cn.CreateCommand();
                 // There is no WHERE clause, so every row receives the same time.
                 cmd.CommandText = "UPDATE [ls_information] SET  updatetime =@updatetime";
-                // The time is stored as text in local time, using the current culture's default
-                // format.
-                cmd.Parameters.AddWithValue("@updatetime", DateTime.Now.ToString());
+                // The local time is passed as a datetime value.
+                cmd.Parameters.AddWithValue("@updatetime", DateTime.Now);
                 try
                 {
                     if (cn.State == ConnectionState.Closed)
@@ -161,9 +160,8 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    // Unlike the other methods, this one sets no strException on failure. Callers
-                    // only find strTable unset.
                     exlog.insexception("ls_informationDAO.cs sqlver",ex.Message);                    
+                    trinfo.strException = "获取数据库版本异常。";
                 }
             } // using   
             return trinfo;
@@ -250,8 +248,9 @@ namespace LS.DAL_SQL
             using (SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
             {
                 // db_id returns NULL for an unknown name, which matches no rows, so nothing is
-                // killed.
-                SqlDataAdapter da = new SqlDataAdapter("select spid   from   master..sysprocesses   where  dbid=db_id( @dbname ) ", cn);
+                // killed. The own session (@@spid, which the pool hands back for the KILLs) is
+                // left out, since a session cannot kill itself.
+                SqlDataAdapter da = new SqlDataAdapter("select spid   from   master..sysprocesses   where  dbid=db_id( @dbname ) and spid<>@@spid ", cn);
                 da.SelectCommand.Parameters.AddWithValue("@dbname", strDateName ?? "");
                 DataSet ds = new DataSet();
                 try

@@ -83,7 +83,8 @@ namespace LS.DAL_SQL
                 // here as 1. Running this twice leaves two rows.
                 sqlcmd.CommandText = "INSERT INTO ls_information " +
                                 "([id],[yanzheng],[logerrnum],[stafflognum],[managerlognum],[updatetime],[defaultstyle_w],[defaultstyle_l],[lanipstar],[lanipend],[icclientstar],[icclientend]) " +
-                                " VALUES ('1','upload','10','20','50','" + DateTime.Now.ToString() + "','0','0','192168000001','192168000255','192168000250','192168000250')";
+                                " VALUES ('1','upload','10','20','50',@dt,'0','0','192168000001','192168000255','192168000250','192168000250')";
+                sqlcmd.Parameters.AddWithValue("@dt", DateTime.Now);
 
 
                 try

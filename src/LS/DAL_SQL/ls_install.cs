@@ -68,11 +68,11 @@ namespace LS.DAL_SQL
             using ( SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
             {
                 SqlCommand cmd = conn.CreateCommand();
-                // DateTime.Now.ToString() follows the current culture's format, and SQL Server
-                // must parse that text into the datetime column under its own date settings. The
-                // quoted numbers '1', '10', '20', '50' and '0' are converted implicitly to the int
-                // columns.
-                cmd.CommandText = "INSERT INTO ls_information ([id],[yanzheng],[logerrnum],[stafflognum],[managerlognum],[updatetime],[defaultstyle_w])  VALUES ('1','upload','10','20','50','" + DateTime.Now.ToString()+"','0')";
+                // updatetime is bound as a datetime parameter, so no culture's date text is parsed.
+                // The quoted numbers '1', '10', '20', '50' and '0' are converted implicitly to the
+                // int columns.
+                cmd.CommandText = "INSERT INTO ls_information ([id],[yanzheng],[logerrnum],[stafflognum],[managerlognum],[updatetime],[defaultstyle_w])  VALUES ('1','upload','10','20','50',@dt,'0')";
+                cmd.Parameters.AddWithValue("@dt", DateTime.Now);
                 try
                 {
                     bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);

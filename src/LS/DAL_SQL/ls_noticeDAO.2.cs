@@ -204,7 +204,7 @@ namespace LS.DAL_SQL
         public transitinfo selectrowscount_department(string strDepartment)
         {
             trinfo.nException = -1;
-            SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString));
+            using SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString));
             SqlCommand cmd = conn.CreateCommand();
             // This count uses the same department and noviceview filter as the department page
             // query, so page counts match the pages returned.
@@ -217,8 +217,8 @@ namespace LS.DAL_SQL
                 {
                     conn.Open();
                 }
-                // ExecuteScalar returns a single count. The connection is only closed on the
-                // success path; after an exception it stays open until it is collected.
+                // ExecuteScalar returns a single count. After an exception the using declaration
+                // still closes the connection.
                 trinfo.rowscount = Convert.ToInt32(cmd.ExecuteScalar());
                 conn.Close();
             }
@@ -238,7 +238,7 @@ namespace LS.DAL_SQL
         public transitinfo selectrowscount(string strManagerid)
         {
             trinfo.nException = -1;
-            SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString));
+            using SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString));
             SqlCommand cmd = conn.CreateCommand();
             cmd.CommandText = "select count(*) from ls_notice where managerid=@managerid";
             cmd.Parameters.AddWithValue("@managerid", strManagerid ?? string.Empty);
@@ -283,10 +283,10 @@ namespace LS.DAL_SQL
             {
                 SqlCommand cmd = conn.CreateCommand();
                 cmd.CommandType = CommandType.Text;
-                // The date is written as text from DateTime.Now.ToString(), so its format follows
-                // the server's current culture, and the column has to accept that text.
+                // The date is passed as a datetime value, so no culture's date text is parsed.
                 cmd.CommandText = "INSERT INTO ls_notice (noticetitle,noticecontent,department,noticedate,noticemanages,managerid,noviceview,attachment) " +
-                                  " VALUES (@noticetitle,@noticecontent,@department,'" + System.DateTime.Now.ToString() + "',@noticemanages,@managerid,@noviceview,@attachment)";
+                                  " VALUES (@noticetitle,@noticecontent,@department,@noticedate,@noticemanages,@managerid,@noviceview,@attachment)";
+                cmd.Parameters.AddWithValue("@noticedate", System.DateTime.Now);
                 cmd.Parameters.AddWithValue("@noticetitle", strNoticetitle);
                 cmd.Parameters.AddWithValue("@noticecontent", strNoticecontent);
                 cmd.Parameters.AddWithValue("@department", strDepartment);
@@ -335,9 +335,8 @@ namespace LS.DAL_SQL
             {
                 SqlCommand cmd = conn.CreateCommand();
                 cmd.CommandType = CommandType.Text;
-                // noticemanages is set to its own column value, so the @noticemanages parameter is
-                // sent but the stored publisher name is never changed by an update.
-                cmd.CommandText = "UPDATE ls_notice SET noticetitle=@noticetitle,noticecontent=@noticecontent,department=@department,noticemanages=noticemanages," +
+                // The publisher name and id are both taken from the parameters.
+                cmd.CommandText = "UPDATE ls_notice SET noticetitle=@noticetitle,noticecontent=@noticecontent,department=@department,noticemanages=@noticemanages," +
                                   "managerid=@managerid,noviceview=@noviceview,attachment=@attachment where id=@id";
                 cmd.Parameters.AddWithValue("@id",id);
                 cmd.Parameters.AddWithValue("@noticetitle",strNoticetitle);

@@ -361,9 +361,8 @@ namespace LS.DAL_SQL
                 cmd.Parameters.AddWithValue("@noticecontent", strNoticecontent);
                 cmd.Parameters.AddWithValue("@industry", strIndustry);
                 cmd.Parameters.AddWithValue("@department", strDepartment);
-                // Stored as text in the server's current culture format. Ordering everywhere uses
-                // id, so this format does not affect list order.
-                cmd.Parameters.AddWithValue("@noticedate", DateTime.Now.ToString());
+                // Passed as a datetime value. Ordering everywhere uses id, not this date.
+                cmd.Parameters.AddWithValue("@noticedate", DateTime.Now);
                 cmd.Parameters.AddWithValue("@noticemanages", strNoticemanages);
                 cmd.Parameters.AddWithValue("@managerid", strManagerid);
                 cmd.Parameters.AddWithValue("@noviceview", strNoviceview);

@@ -101,11 +101,11 @@ namespace LS.DAL_SQL
                     //在EXCEL表中建相应的列
                     if (i < ds.Tables[0].Columns.Count - 1)
                     {
-                        cxSql.Append(ds.Tables[0].Columns[i].ColumnName + "  Text(100), ");
+                        cxSql.Append("[" + ds.Tables[0].Columns[i].ColumnName + "]  Text(100), ");
                     }
                     else
                     {
-                        cxSql.Append(ds.Tables[0].Columns[i].ColumnName + " Text(200))");
+                        cxSql.Append("[" + ds.Tables[0].Columns[i].ColumnName + "] Text(200))");
                     }
                 }
                 comm.CommandText = cxSql.ToString();
@@ -204,17 +204,17 @@ namespace LS.DAL_SQL
                 {
                     for (int i = 0; i < 5; i++)
                     {
-                        cxSql.Append(ds.Tables[0].Columns[i].ColumnName + " Text(100),");//证件号、姓名、部门、日期、摘要
+                        cxSql.Append("[" + ds.Tables[0].Columns[i].ColumnName + "] Text(100),");//证件号、姓名、部门、日期、摘要
                     }
                     for (int i = 5; i < ds.Tables[0].Columns.Count; i++)
                     {
                         if (i < ds.Tables[0].Columns.Count - 1)
                         {
-                            cxSql.Append(ds.Tables[0].Columns[i].ColumnName + " float,");//在EXCEL表中建相应的列，数据格式是数字
+                            cxSql.Append("[" + ds.Tables[0].Columns[i].ColumnName + "] float,");//在EXCEL表中建相应的列，数据格式是数字
                         }
                         else
                         {
-                            cxSql.Append(ds.Tables[0].Columns[i].ColumnName + " float)");
+                            cxSql.Append("[" + ds.Tables[0].Columns[i].ColumnName + "] float)");
                         }
                     }
                 }
@@ -225,11 +225,11 @@ namespace LS.DAL_SQL
                         //在EXCEL表中建相应的列
                         if (i < ds.Tables[0].Columns.Count - 1)
                         {
-                            cxSql.Append(ds.Tables[0].Columns[i].ColumnName + "  Text(100), ");
+                            cxSql.Append("[" + ds.Tables[0].Columns[i].ColumnName + "]  Text(100), ");
                         }
                         else
                         {
-                            cxSql.Append(ds.Tables[0].Columns[i].ColumnName + " Text(200))");
+                            cxSql.Append("[" + ds.Tables[0].Columns[i].ColumnName + "] Text(200))");
                         }
                     }
                 }
@@ -241,14 +241,17 @@ namespace LS.DAL_SQL
                     cxSql.Append("INSERT INTO sheet1 VALUES('");
                     for (int i = 0; i < ds.Tables[0].Columns.Count; i++)
                     {
-
+                        string strValue = ds.Tables[0].Rows[j][i].ToString();
+                        //浮点列的空单元格写0，与补充的空行一致
+                        if (i >= 5 && ds.Tables[0].Columns.Count > 5 && strValue.Trim().Length == 0)
+                            strValue = "0";
                         if (i < ds.Tables[0].Columns.Count - 1)
                         {
-                            cxSql.Append(escapeValue(ds.Tables[0].Rows[j][i].ToString()) + "','");
+                            cxSql.Append(escapeValue(strValue) + "','");
                         }
                         else
                         {
-                            cxSql.Append(escapeValue(ds.Tables[0].Rows[j][i].ToString()) + "')");
+                            cxSql.Append(escapeValue(strValue) + "')");
                         }
                     }
                     comm.CommandText = cxSql.ToString();
@@ -416,7 +419,7 @@ namespace LS.DAL_SQL
                 {
                     for (int i = 0; i < 2; i++)
                     {
-                        cxSql.Append(ds.Tables[0].Columns[i].ColumnName + " Text(100),");//证件号、姓名
+                        cxSql.Append("[" + ds.Tables[0].Columns[i].ColumnName + "] Text(100),");//证件号、姓名
                     }
                     for (int i = 2; i < ds.Tables[0].Columns.Count; i++)
                     {
@@ -437,11 +440,11 @@ namespace LS.DAL_SQL
                         //在EXCEL表中建相应的列
                         if (i < ds.Tables[0].Columns.Count - 1)
                         {
-                            cxSql.Append(ds.Tables[0].Columns[i].ColumnName + "  Text(100), ");
+                            cxSql.Append("[" + ds.Tables[0].Columns[i].ColumnName + "]  Text(100), ");
                         }
                         else
                         {
-                            cxSql.Append(ds.Tables[0].Columns[i].ColumnName + " Text(200))");
+                            cxSql.Append("[" + ds.Tables[0].Columns[i].ColumnName + "] Text(200))");
                         }
                     }
                 }
@@ -453,14 +456,17 @@ namespace LS.DAL_SQL
                     cxSql.Append("INSERT INTO sheet1 VALUES('");
                     for (int i = 0; i < ds.Tables[0].Columns.Count; i++)
                     {
-
+                        string strValue = ds.Tables[0].Rows[j][i].ToString();
+                        //浮点列的空单元格写0，与补充的空行一致
+                        if (i >= 2 && ds.Tables[0].Columns.Count > 2 && strValue.Trim().Length == 0)
+                            strValue = "0";
                         if (i < ds.Tables[0].Columns.Count - 1)
                         {
-                            cxSql.Append(escapeValue(ds.Tables[0].Rows[j][i].ToString()) + "','");
+                            cxSql.Append(escapeValue(strValue) + "','");
                         }
                         else
                         {
-                            cxSql.Append(escapeValue(ds.Tables[0].Rows[j][i].ToString()) + "')");
+                            cxSql.Append(escapeValue(strValue) + "')");
                         }
                     }
                     comm.CommandText = cxSql.ToString();
