@@ -143,16 +143,26 @@ namespace LS.DAL_SQL
                         conn.Open();
                     }
                     // Only one gateway may be active. Marking this one "T" first clears status on
-                    // every row, then the update below sets it on this row. If smsname matches
-                    // nothing, no gateway is left active.
+                    // every row, then the update below sets it on this row. Both run in one
+                    // transaction: if smsname matches nothing, the active gateway stays.
+                    cmd.Transaction = conn.BeginTransaction();
                     if (status == "T")
                     {
                         SqlCommand cmdlise = conn.CreateCommand();                        
+                        cmdlise.Transaction = cmd.Transaction;
                         cmdlise.CommandType = CommandType.Text;
                         cmdlise.CommandText = "UPDATE ls_sms SET status='' ";
                         cmdlise.ExecuteNonQuery();
                     }
                     trinfo.rowsnum = cmd.ExecuteNonQuery();
+                    if (trinfo.rowsnum > 0)
+                    {
+                        cmd.Transaction.Commit();
+                    }
+                    else
+                    {
+                        cmd.Transaction.Rollback();
+                    }
                 }
                 catch (Exception e)
                 {

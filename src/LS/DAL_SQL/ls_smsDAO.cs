@@ -105,16 +105,26 @@ namespace LS.DAL_SQL
                     if (connection.State == ConnectionState.Closed)
                         connection.Open();
 
-                    //如果该列修改为T，则先清空所有行的状态
+                    //如果该列修改为T，则先清空所有行的状态；与修改本行在同一事务中，本行不存在时不清空
+                    command.Transaction = connection.BeginTransaction();
                     if (status == "T")
                     {
                         SqlCommand command1 = connection.CreateCommand();
+                        command1.Transaction = command.Transaction;
                         command1.CommandType = CommandType.Text;
                         command1.CommandText = "UPDATE ls_sms SET status='' ";
                         command1.ExecuteNonQuery();
                     }
 
                     this.trinfo.rowsnum = command.ExecuteNonQuery();
+                    if (this.trinfo.rowsnum > 0)
+                    {
+                        command.Transaction.Commit();
+                    }
+                    else
+                    {
+                        command.Transaction.Rollback();
+                    }
                 }
                 catch (Exception e)
                 {

@@ -121,10 +121,13 @@ namespace LS.DAL_SQL
                 {
                     if (conn.State == ConnectionState.Closed) { conn.Open(); }
                     // The reset has to run before the main update. Running it afterwards would
-                    // also clear the status just written.
+                    // also clear the status just written. Both run in one transaction, kept only
+                    // when the main update changed a row.
+                    cmd.Transaction = conn.BeginTransaction();
                     if (status == "T")
                     {
                         SqlCommand cmd2 = conn.CreateCommand();
+                        cmd2.Transaction = cmd.Transaction;
                         cmd2.CommandType = CommandType.Text;
                         // This statement has no WHERE clause, so every row, including the target
                         // row, is blanked before cmd writes the new values.
@@ -133,6 +136,14 @@ namespace LS.DAL_SQL
                     }
                     // rowsnum counts only the rows changed by the main update, not by the reset.
                     trinfo.rowsnum = cmd.ExecuteNonQuery();
+                    if (trinfo.rowsnum > 0)
+                    {
+                        cmd.Transaction.Commit();
+                    }
+                    else
+                    {
+                        cmd.Transaction.Rollback();
+                    }
                 }
                 catch (Exception ex)
                 {

@@ -244,7 +244,9 @@ namespace LS.DAL_SQL
                         string strValue = ds.Tables[0].Rows[j][i].ToString();
                         //浮点列的空单元格写0，与补充的空行一致
                         if (i >= 5 && ds.Tables[0].Columns.Count > 5 && strValue.Trim().Length == 0)
+                        {
                             strValue = "0";
+                        }
                         if (i < ds.Tables[0].Columns.Count - 1)
                         {
                             cxSql.Append(escapeValue(strValue) + "','");
@@ -459,7 +461,9 @@ namespace LS.DAL_SQL
                         string strValue = ds.Tables[0].Rows[j][i].ToString();
                         //浮点列的空单元格写0，与补充的空行一致
                         if (i >= 2 && ds.Tables[0].Columns.Count > 2 && strValue.Trim().Length == 0)
+                        {
                             strValue = "0";
+                        }
                         if (i < ds.Tables[0].Columns.Count - 1)
                         {
                             cxSql.Append(escapeValue(strValue) + "','");
