@@ -35,10 +35,10 @@ namespace SqlServerStandIn
 
         public string Database { get; private set; }
 
-        /// <summary>Reset-connection: back to the login database.</summary>
-        public void Reset()
+        /// <summary>Reset-connection: back to the login database; a plain reset (not "skip tran") also rolls back.</summary>
+        public void Reset(bool rollback)
         {
-            if (inTransaction)
+            if (rollback && inTransaction)
             {
                 Transaction("ROLLBACK");
             }

@@ -169,7 +169,7 @@ namespace SqlServerStandIn
 
                         if ((status & (StatusReset | StatusResetSkipTran)) != 0)
                         {
-                            session?.Reset();
+                            session?.Reset((status & StatusReset) != 0);
                         }
 
                         if ((status & StatusIgnore) == 0)
