@@ -247,7 +247,7 @@ namespace LS.DAL_SQL
                     }
                     catch (Exception ex)
                     {
-                        exlog.InsException("LSManagerLogDAO.cs.cs UpdateManagerlog", ex.Message);
+                        exlog.InsException("LSManagerLogDAO.cs UpdateManagerlog", ex.Message);
                         trinfo.StrException = "修改日志异常。";
                         return trinfo;
                     }

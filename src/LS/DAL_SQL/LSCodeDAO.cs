@@ -38,7 +38,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception e)
                 {
-                    exlog.InsException("lscodeDAO.cs SelectCode", e.Message);
+                    exlog.InsException("LSCodeDAO.cs SelectCode", e.Message);
                     dsinfo.StrException = "查询条码设置异常。";
                     return dsinfo;
                 }
@@ -69,7 +69,7 @@ namespace LS.DAL_SQL
             }
             catch (Exception e)
             {
-                exlog.InsException("lscodeDAO.cs SelectCode", e.Message);
+                exlog.InsException("LSCodeDAO.cs SelectCode", e.Message);
                 dsinfo.StrException = "查询条码设置异常。";
                 return dsinfo;
             }
@@ -125,7 +125,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception e)
                 {
-                    exlog.InsException("lscodeDAO.cs InsCode", e.Message);
+                    exlog.InsException("LSCodeDAO.cs InsCode", e.Message);
                     trinfo.StrException = "插入条码信息异常。";
                     return trinfo;
                 }
@@ -170,7 +170,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception e)
                 {
-                    exlog.InsException("lscodeDAO.cs upCode", e.Message);
+                    exlog.InsException("LSCodeDAO.cs UpCode", e.Message);
                     trinfo.StrException = "修改条码信息异常。";
                     return trinfo;
                 }
@@ -207,7 +207,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception e)
                 {
-                    exlog.InsException("lscodeDAO.cs DelCode", e.Message);
+                    exlog.InsException("LSCodeDAO.cs DelCode", e.Message);
                     trinfo.StrException = "删除条码异常。";
                     return trinfo;
                 }
