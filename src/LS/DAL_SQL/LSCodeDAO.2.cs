@@ -30,11 +30,11 @@ namespace LS.DAL_SQL
             using (var conn = new SqlConnection(configstringDAO.DecryptLsString()))
             {
                 SqlDataAdapter sda = new SqlDataAdapter("select * from [ls_code] Order by [codeorder]", conn);
-                DataSet dt = new DataSet();
+                DataSet ds = new DataSet();
                 try
                 {
-                    sda.Fill(dt);
-                    dsinfo.Ds = dt;
+                    sda.Fill(ds);
+                    dsinfo.Ds = ds;
                 }
                 catch (Exception e)
                 {
@@ -61,11 +61,11 @@ namespace LS.DAL_SQL
             cmd.Parameters.AddWithValue("@codetype", CodeType);
             SqlDataAdapter sda = new SqlDataAdapter();
             sda.SelectCommand = cmd;
-            DataSet dt = new DataSet();
+            DataSet ds = new DataSet();
             try
             {
-                sda.Fill(dt);
-                dsinfo.Ds = dt;
+                sda.Fill(ds);
+                dsinfo.Ds = ds;
             }
             catch (Exception e)
             {

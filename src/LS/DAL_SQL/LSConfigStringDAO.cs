@@ -218,9 +218,8 @@ namespace LS.DAL_SQL
                 MemoryStream ms = new MemoryStream(cipherText, 0, cipherText.Length);
                 ICryptoTransform decryptor = des.CreateDecryptor();
                 CryptoStream cryptostream = new CryptoStream(ms, decryptor, CryptoStreamMode.Read);
-                string strStr = new StreamReader(cryptostream, Encoding.Default).ReadToEnd();
                 //返回解密结果
-                return strStr;
+                return new StreamReader(cryptostream, Encoding.Default).ReadToEnd();
             }
             catch
             {

@@ -137,11 +137,11 @@ namespace LS.DAL_SQL
             using (var conn = new SqlConnection(ConfigStringDAO.DecryptLsString()))
             {
                 SqlDataAdapter sda = new SqlDataAdapter("select department from [ls_department]  Order by id", conn);
-                DataSet dt = new DataSet();
+                DataSet ds = new DataSet();
                 try
                 {
-                    sda.Fill(dt);
-                    data = dt.Tables[0];
+                    sda.Fill(ds);
+                    data = ds.Tables[0];
                 }
                 catch (Exception e)
                 {
@@ -158,15 +158,15 @@ namespace LS.DAL_SQL
         /// <returns>机构</returns>
         public string[] GetDepartment()
         {
-            string[] array = null;
+            string[] departments = null;
             using (var conn = new SqlConnection(ConfigStringDAO.DecryptLsString()))
             {
                 SqlDataAdapter sda = new SqlDataAdapter("select department from [ls_department]  Order by id", conn);
-                DataSet dt = new DataSet();
+                DataSet ds = new DataSet();
                 try
                 {
-                    sda.Fill(dt);
-                    array = dt.Tables[0].AsEnumerable().Select(d => { return d.Field<string>("department"); }).ToArray();
+                    sda.Fill(ds);
+                    departments = ds.Tables[0].AsEnumerable().Select(d => { return d.Field<string>("department"); }).ToArray();
                 }
                 catch (Exception e)
                 {
@@ -174,12 +174,12 @@ namespace LS.DAL_SQL
                 }
             }
 
-            if (array == null)
+            if (departments == null)
             {
-                array = new string[0];
+                departments = new string[0];
             }
 
-            return array;
+            return departments;
         }
     }
 }

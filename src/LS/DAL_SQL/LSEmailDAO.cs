@@ -25,11 +25,11 @@ namespace LS.DAL_SQL
             using (var conn = new SqlConnection(configstringDAO.DecryptLsString()))
             {
                 SqlDataAdapter sda = new SqlDataAdapter("select * from [ls_email]", conn);
-                DataSet dt = new DataSet();
+                DataSet ds = new DataSet();
                 try
                 {
-                    sda.Fill(dt);
-                    data = dt.Tables[0];
+                    sda.Fill(ds);
+                    data = ds.Tables[0];
                 }
                 catch (Exception e)
                 {
@@ -164,7 +164,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception e)
                 {
-                    exlog.InsException("LSEmailDAO.cs  updateemailset", e.Message);
+                    exlog.InsException("LSEmailDAO.cs UpdateEmailSet", e.Message);
                     trinfo.StrException = "修改邮件设置异常。";
                     return trinfo;
                 }

@@ -87,11 +87,11 @@ namespace LS.DAL_SQL
             using (var conn = new SqlConnection(ConfigstringDAO.DecryptLsString()))
             {
                 SqlDataAdapter sda = new SqlDataAdapter("select CONVERT(varchar(100),[time],20) AS managertime,exceptions from [ls_exception] order by time", conn);
-                DataSet dt = new DataSet();
+                DataSet ds = new DataSet();
                 try
                 {
-                    sda.Fill(dt);
-                    dsinfo.Ds = dt;
+                    sda.Fill(ds);
+                    dsinfo.Ds = ds;
                 }
                 catch
                 {

@@ -48,7 +48,7 @@ namespace LS.DAL_SQL
             {
                 // On failure Ds stays unset and StrException carries the message, so callers must
                 // check StrException before reading Ds.
-                exlog.InsException("LSGuestBookDAO.cs Selectguestbook", ex.Message);
+                exlog.InsException("LSGuestBookDAO.cs SelectGuestbook", ex.Message);
                 dsinfo.StrException = "查询留言异常。";
                 return dsinfo;
             }

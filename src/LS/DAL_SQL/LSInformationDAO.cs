@@ -22,7 +22,7 @@ namespace LS.DAL_SQL
         /// </summary>
         public int LogNum()
         {
-            int num = 0;
+            int logerrnum = 0;
             dsinfo = new DataSetInfo();
             using (SqlConnection sqlConnection = new SqlConnection(configstringDAO.DecryptLsString()))
             using (SqlCommand cmd = sqlConnection.CreateCommand())
@@ -42,18 +42,18 @@ namespace LS.DAL_SQL
                     {
                         // The value is converted to Int16, so a stored value above 32767 throws
                         // and the method returns 0.
-                        num = Convert.ToInt16(obj,mg.Cu());
+                        logerrnum = Convert.ToInt16(obj,mg.Cu());
                     }
                     // This explicit Close is redundant with the using block but harmless.
                     sqlConnection.Close();
                 }
                 catch (Exception ex)
                 {
-                    exlog.InsException("LSInformationDAO.cs LogerrnumNum", ex.Message);
+                    exlog.InsException("LSInformationDAO.cs LogNum", ex.Message);
                     return 0;
                 }
             }
-            return num;
+            return logerrnum;
         }
         /// <summary>
         /// 查询密码强度
@@ -186,7 +186,7 @@ namespace LS.DAL_SQL
         /// </summary>
         public int StaffLogNum()//其他人员等出时间
         {
-            int num = 0;
+            int stafflognum = 0;
             using (SqlConnection sqlConnection = new SqlConnection(configstringDAO.DecryptLsString()))
             using (SqlCommand cmd = sqlConnection.CreateCommand())
             {
@@ -200,23 +200,23 @@ namespace LS.DAL_SQL
                     object obj = cmd.ExecuteScalar();
                     if (obj != null)
                     {
-                        num = Convert.ToInt16(obj, mg.Cu());
+                        stafflognum = Convert.ToInt16(obj, mg.Cu());
                     }
                 }
                 catch (Exception ex)
                 {
-                    exlog.InsException("LSInformationDAO.cs StafflogNum", ex.Message);
+                    exlog.InsException("LSInformationDAO.cs StaffLogNum", ex.Message);
                     return 0;
                 }
             }
-            return num;
+            return stafflognum;
         }
         /// <summary>
         /// 刷卡IP查询
         /// </summary>
         public long IcClientStar()
         {
-            long num = 0;
+            long icclientstar = 0;
             // The card-reader range ends are read as Int64, which allows addresses stored as
             // numbers above the Int32 range. A 0 return cannot be told apart from a failed read.
             using (SqlConnection sqlConnection = new SqlConnection(configstringDAO.DecryptLsString()))
@@ -233,7 +233,7 @@ namespace LS.DAL_SQL
                     if (obj != null)
                     {
                         // DBNull makes this call throw, and the method then returns 0.
-                        num = Convert.ToInt64(obj, mg.Cu());
+                        icclientstar = Convert.ToInt64(obj, mg.Cu());
                     }
                 }
                 catch (Exception ex)
@@ -242,11 +242,11 @@ namespace LS.DAL_SQL
                     return 0;
                 }
             }
-            return num;
+            return icclientstar;
         }
         public long IcClientEnd()
         {
-            long num = 0;
+            long icclientend = 0;
             using (SqlConnection sqlConnection = new SqlConnection(configstringDAO.DecryptLsString()))
             using (SqlCommand cmd = sqlConnection.CreateCommand())
             {
@@ -260,7 +260,7 @@ namespace LS.DAL_SQL
                     object obj = cmd.ExecuteScalar();
                     if (obj != null)
                     {
-                        num = Convert.ToInt64(obj, mg.Cu());
+                        icclientend = Convert.ToInt64(obj, mg.Cu());
                     }
                 }
                 catch (Exception ex)
@@ -269,14 +269,14 @@ namespace LS.DAL_SQL
                     return 0;
                 }
             }
-            return num;
+            return icclientend;
         }
         /// <summary>
         /// 管理登出时间
         /// </summary>
         public int ManagerLogNum()//管理登出时间
         {
-            int num = 0;
+            int managerlognum = 0;
             dsinfo = new DataSetInfo();
             using (SqlConnection sqlConnection = new SqlConnection(configstringDAO.DecryptLsString()))
             using (SqlCommand cmd = sqlConnection.CreateCommand())
@@ -291,7 +291,7 @@ namespace LS.DAL_SQL
                     object obj = cmd.ExecuteScalar();
                     if (obj != null)
                     {
-                        num = Convert.ToInt16(obj, mg.Cu());
+                        managerlognum = Convert.ToInt16(obj, mg.Cu());
                     }
                 }
                 catch (Exception ex)
@@ -300,7 +300,7 @@ namespace LS.DAL_SQL
                     return 0;
                 }
             }
-            return num;
+            return managerlognum;
         }
         /// <summary>
         /// 更新时间
@@ -441,7 +441,7 @@ namespace LS.DAL_SQL
         {
             // The timestamp in the name makes each backup file distinct down to the second. For
             // example, the database LS at 14:05:09 on a given day gives LS_yyyyMMdd140509.bak.
-            string datebase = DataName + "_" + DateTime.Now.ToString("yyyyMMddHHmmss", mg.Cu()) + ".bak";
+            string backupfile = DataName + "_" + DateTime.Now.ToString("yyyyMMddHHmmss", mg.Cu()) + ".bak";
             SqlConnection cnn = new SqlConnection();
             cnn.ConnectionString = configstringDAO.DecryptLsString();
             // The connection is opened before the try, so a failed Open throws to the caller
@@ -453,11 +453,11 @@ namespace LS.DAL_SQL
             // to the file name with nothing in between, so it needs a trailing separator.
             sqlcmd.CommandText = "backup database @dataname to disk = @path";
             sqlcmd.Parameters.AddWithValue("@dataname", DataName);
-            sqlcmd.Parameters.AddWithValue("@path", Path + datebase);
+            sqlcmd.Parameters.AddWithValue("@path", Path + backupfile);
             try
             {
                 sqlcmd.ExecuteNonQuery();//执行备份
-                return datebase;
+                return backupfile;
             }
             catch (Exception ex)
             {
@@ -496,7 +496,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.InsException("LSInformationDAO.cs SelectDefaultStyle", ex.Message);
+                    exlog.InsException("LSInformationDAO.cs GetDefaultStyle", ex.Message);
                     return defaultstyle;
                 }
             }

@@ -61,7 +61,7 @@ namespace LS.DAL_SQL
         public string[] Select(string ManagerId)
         {
             // Stays null if Fill throws, and is then replaced by an empty array below.
-            string[] FallowTo = null;
+            string[] ranks = null;
             using (SqlConnection cn = new SqlConnection(ConfigstringDAO.DecryptLsString()))
             {
                 SqlCommand cm = cn.CreateCommand();
@@ -76,7 +76,7 @@ namespace LS.DAL_SQL
 
                     // Field<String> gives null for a NULL rank, so the array can contain null
                     // entries.
-                    FallowTo = (from d in ds.Tables[0].AsEnumerable() select d.Field<String>("rank")).ToArray();
+                    ranks = (from d in ds.Tables[0].AsEnumerable() select d.Field<String>("rank")).ToArray();
                 }
                 catch (Exception ex)
                 {
@@ -85,11 +85,11 @@ namespace LS.DAL_SQL
             }
             // Callers always get an array, never null: it is empty both when nothing matches and
             // when the query fails, and the two cannot be told apart.
-            if (FallowTo == null)
+            if (ranks == null)
             {
-                FallowTo = new string[] { };
+                ranks = new string[] { };
             }
-            return FallowTo;
+            return ranks;
         }
         /// <summary>
         /// 删除权限
@@ -168,7 +168,7 @@ namespace LS.DAL_SQL
         {
             // Same rule as Select: the result is never null, and a failed query yields an empty
             // array.
-            string[] FallowTo = null;
+            string[] managers = null;
             using (SqlConnection cn = new SqlConnection(ConfigstringDAO.DecryptLsString()))
             {
                 SqlCommand cm = cn.CreateCommand();
@@ -182,18 +182,18 @@ namespace LS.DAL_SQL
                     da.Fill(ds);
 
                     // A NULL manager value appears as a null entry in the array.
-                    FallowTo = (from d in ds.Tables[0].AsEnumerable() select d.Field<String>("manager")).ToArray();
+                    managers = (from d in ds.Tables[0].AsEnumerable() select d.Field<String>("manager")).ToArray();
                 }
                 catch (Exception ex)
                 {
                     exlog.InsException("LSManagerRankDAO.cs SelectM", ex.Message);
                 }
             }
-            if (FallowTo == null)
+            if (managers == null)
             {
-                FallowTo = new string[] { };
+                managers = new string[] { };
             }
-            return FallowTo;
+            return managers;
         }
     }
 }

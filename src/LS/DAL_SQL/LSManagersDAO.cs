@@ -49,7 +49,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.InsException("LSManagersDAO.cs  UpdateState", ex.Message);
+                    exlog.InsException("LSManagersDAO.cs UpdateState", ex.Message);
                     trinfo.StrException = "修改用户状态异常。";
                     return trinfo;
                 }
@@ -129,7 +129,7 @@ namespace LS.DAL_SQL
         {
             // An empty string is returned both when the login name is not found and when the query
             // fails.
-            string str = string.Empty;
+            string rank = string.Empty;
             using (SqlConnection cn = new SqlConnection(ConfigstringDAO.DecryptLsString()))
             {
                 SqlCommand cm = cn.CreateCommand();
@@ -146,7 +146,7 @@ namespace LS.DAL_SQL
                     object obj = cm.ExecuteScalar();
                     if (obj != null)
                     {
-                        str = obj.ToString();
+                        rank = obj.ToString();
                     }
                     // Close is also done when the using block ends; calling it here is harmless.
                     cn.Close();
@@ -156,7 +156,7 @@ namespace LS.DAL_SQL
                     exlog.InsException("LSManagersDAO.cs GetRank", ex.Message);
                 }
             }
-            return str;
+            return rank;
         }
         /// <summary>
         /// 查询管理员信息
@@ -190,7 +190,7 @@ namespace LS.DAL_SQL
         /// <returns></returns>
         public int SelectConn()
         {
-            int Conn = 0;
+            int count = 0;
             using (SqlConnection cn = new SqlConnection(ConfigstringDAO.DecryptLsString()))
             {
                 SqlCommand cm = cn.CreateCommand();
@@ -209,7 +209,7 @@ namespace LS.DAL_SQL
                     {
                         // Convert.ToInt16 limits the count to 32767; a larger count throws, and
                         // the catch below returns 0.
-                        Conn = Convert.ToInt16(obj, mg.Cu());
+                        count = Convert.ToInt16(obj, mg.Cu());
                     }
                 }
                 catch (Exception ex)
@@ -220,7 +220,7 @@ namespace LS.DAL_SQL
                     return 0;
                 }
             }
-            return Conn;
+            return count;
         }
         /// <summary>
         /// 查询管理员数量
@@ -230,7 +230,7 @@ namespace LS.DAL_SQL
         /// <returns></returns>
         public int SelectConn(string LoginId, string LoginName)
         {
-            int Conn = 0;
+            int count = 0;
             using (SqlConnection cn = new SqlConnection(ConfigstringDAO.DecryptLsString()))
             {
                 SqlCommand cm = cn.CreateCommand();
@@ -251,7 +251,7 @@ namespace LS.DAL_SQL
                     if (obj != null)
                     {
                         // Same Int16 limit as above; an overflow ends in the catch and gives 0.
-                        Conn = Convert.ToInt16(obj, mg.Cu());
+                        count = Convert.ToInt16(obj, mg.Cu());
                     }
                 }
                 catch (Exception ex)
@@ -260,7 +260,7 @@ namespace LS.DAL_SQL
                     return 0;
                 }
             }
-            return Conn;
+            return count;
         }
         /// <summary>
         /// 获取ID

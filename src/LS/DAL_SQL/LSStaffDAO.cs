@@ -170,7 +170,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    Exlog.InsException("LSStaffDAO.cs GetPsd", ex.Message);
+                    Exlog.InsException("LSStaffDAO.cs GetPsdTag", ex.Message);
                 }
             }
             return Tag;
@@ -371,16 +371,16 @@ namespace LS.DAL_SQL
         /// <returns>DAO DataSetInfo</returns>
         public DataSetInfo GetStaff(string Department, string Staff)
         {
-            string department = string.Empty;
+            string strDep = string.Empty;
             if (!string.Equals(Department, "所有", StringComparison.Ordinal))
             {
-                department = " AND [所属机构]=@department ";
+                strDep = " AND [所属机构]=@department ";
             }
             dsinfo = new DataSetInfo();
             using (var sqlconn = new SqlConnection(ConfigstringDAO.DecryptLsString()))
             {
                 var comm = sqlconn.CreateCommand();
-                comm.CommandText = "select [id],[人员编号],[登录名],[智能卡],[姓名],[所属机构],[权限],[电话],[邮箱],[帐号状态],[在职状态] from [ls_staff] where ([人员编号]=@staffid OR [登录名]=@staffid OR [智能卡]=@staffid OR [姓名] LIKE @staffname) " + department + " order by id desc";
+                comm.CommandText = "select [id],[人员编号],[登录名],[智能卡],[姓名],[所属机构],[权限],[电话],[邮箱],[帐号状态],[在职状态] from [ls_staff] where ([人员编号]=@staffid OR [登录名]=@staffid OR [智能卡]=@staffid OR [姓名] LIKE @staffname) " + strDep + " order by id desc";
                 comm.Parameters.AddWithValue("@staffid", Staff);
                 comm.Parameters.AddWithValue("@staffname", "%" + Staff + "%");
                 comm.Parameters.AddWithValue("@department", Department);
@@ -469,10 +469,10 @@ namespace LS.DAL_SQL
         /// <returns> DAO DataSetInfo</returns>
         public DataSetInfo GetStaffDepartment(string Staff, string Department, int PageNum, int PageRows)
         {
-            string department = string.Empty;
+            string strDep = string.Empty;
             if (!string.Equals(Department, "所有", StringComparison.Ordinal))
             {
-                department = " AND [所属机构]=@department ";
+                strDep = " AND [所属机构]=@department ";
             }
             dsinfo = new DataSetInfo();
             using (var sqlconn = new SqlConnection(ConfigstringDAO.DecryptLsString()))
@@ -480,7 +480,7 @@ namespace LS.DAL_SQL
                 var sda = new SqlDataAdapter();
                 var ds = new DataSet();
                 var comm = sqlconn.CreateCommand();
-                comm.CommandText = "select * from [ls_staff] where ([人员编号]=@staffid OR [登录名]=@staffid OR [智能卡]=@staffid OR [姓名] LIKE @staff) " + department + " order by id desc" + LSPCDAO.Paging(PageNum, PageRows);
+                comm.CommandText = "select * from [ls_staff] where ([人员编号]=@staffid OR [登录名]=@staffid OR [智能卡]=@staffid OR [姓名] LIKE @staff) " + strDep + " order by id desc" + LSPCDAO.Paging(PageNum, PageRows);
                 comm.Parameters.AddWithValue("@department", Department);
                 comm.Parameters.AddWithValue("@staffid", Staff);
                 comm.Parameters.AddWithValue("@staff", "%" + Staff + "%");
@@ -1012,16 +1012,16 @@ namespace LS.DAL_SQL
         /// <returns>bool 存在return true 不存在retrun false</returns>
         public bool ExistValue(string Staff, string Department)
         {
-            string department = string.Empty;
+            string strDep = string.Empty;
             if (!string.IsNullOrWhiteSpace(Department))
             {
-                department = " AND [所属机构]=@department ";
+                strDep = " AND [所属机构]=@department ";
             }
-            var bFlag = false;
+            var exists = false;
             using (var sqlconn = new SqlConnection(ConfigstringDAO.DecryptLsString()))
             {
                 var comm = sqlconn.CreateCommand();
-                comm.CommandText = "select count(*) from ls_staff where ([人员编号]=@staffid OR [登录名]=@staffid OR [智能卡]=@staffid OR [姓名] LIKE @staff) " + department;
+                comm.CommandText = "select count(*) from ls_staff where ([人员编号]=@staffid OR [登录名]=@staffid OR [智能卡]=@staffid OR [姓名] LIKE @staff) " + strDep;
                 comm.Parameters.AddWithValue("@staffid", Staff);
                 comm.Parameters.AddWithValue("@staff", "%" + Staff + "%");
                 comm.Parameters.AddWithValue("@department", (object)Department ?? DBNull.Value);
@@ -1034,16 +1034,16 @@ namespace LS.DAL_SQL
                     object obj = comm.ExecuteScalar();
                     if (obj != null && Convert.ToInt32(obj, mg.Cu()) > 0)
                     {
-                        bFlag = true;
+                        exists = true;
                     }
                 }
                 catch (Exception ex)
                 {
                     Exlog.InsException("LSStaffDAO.cs ExistValue", ex.Message);
-                    return bFlag;
+                    return exists;
                 }
             }
-            return bFlag;
+            return exists;
         }
         public DataSetInfo InsStaff(DataSet Ds)
         {
@@ -1107,7 +1107,7 @@ namespace LS.DAL_SQL
                                 values.Add(new SqlParameter(name, Ds.Tables["all"].Rows[n][column].ToString()));
                             }
                         }
-                        trinfo = EditStaf(SelectId.ToString(mg.Cu()), build.ToString(), values.ToArray());
+                        trinfo = EditStaf(SelectId, build.ToString(), values.ToArray());
                         if (trinfo.StrException != null)
                         {
                             dsinfo.StrException = trinfo.StrException;
@@ -1758,16 +1758,16 @@ namespace LS.DAL_SQL
         /// <returns>int 返回的数据库连接记录</returns>
         public int RowsDepartment(string Staff, string Department)
         {
-            string department = string.Empty;
+            string strDep = string.Empty;
             if (!string.Equals(Department, "所有", StringComparison.Ordinal))
             {
-                department = " AND [所属机构]=@department ";
+                strDep = " AND [所属机构]=@department ";
             }
             int rowscount = 0;
             using (var sqlconn = new SqlConnection(ConfigstringDAO.DecryptLsString()))
             {
                 var comm = sqlconn.CreateCommand();
-                comm.CommandText = "select count(*) from ls_staff where ([人员编号]=@staffid OR [登录名]=@staffid OR [智能卡]=@staffid OR [姓名] LIKE @staff) " + department;
+                comm.CommandText = "select count(*) from ls_staff where ([人员编号]=@staffid OR [登录名]=@staffid OR [智能卡]=@staffid OR [姓名] LIKE @staff) " + strDep;
                 comm.Parameters.AddWithValue("@staffid", Staff);
                 comm.Parameters.AddWithValue("@staff", "%" + Staff + "%");
                 comm.Parameters.AddWithValue("@department", Department);
