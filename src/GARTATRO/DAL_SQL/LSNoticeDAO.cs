@@ -176,9 +176,7 @@ namespace GARTATRO.DAL_SQL
             }
             catch (Exception e)
             {
-                // The log tag reads "Select", so failures here appear under that method's name in
-                // the log.
-                exlog.InsException("LSNoticeDAO.cs Select", e.Message);
+                exlog.InsException("LSNoticeDAO.cs SelectM", e.Message);
             }
             return dt;
         }

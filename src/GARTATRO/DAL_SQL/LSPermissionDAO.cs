@@ -88,7 +88,7 @@ namespace GARTATRO.DAL_SQL
                 }
                 catch (Exception e)
                 {
-                    exlog.InsException("LSPermissionDAO.cs DelPermission", e.Message);
+                    exlog.InsException("LSPermissionDAO.cs Del", e.Message);
                     trinfo.StrException = "删除权限异常。";
                     return trinfo;
                 }
@@ -124,7 +124,7 @@ namespace GARTATRO.DAL_SQL
                 }
                 catch (Exception e)
                 {
-                    exlog.InsException("LSPermissionDAO.cs DelPermission", e.Message);
+                    exlog.InsException("LSPermissionDAO.cs Del", e.Message);
                     trinfo.StrException = "删除权限异常。";
                     return trinfo;
                 }
@@ -259,7 +259,7 @@ namespace GARTATRO.DAL_SQL
         /// <returns></returns>
         public bool ExistStaff(string StaffId, string Role)
         {
-            bool boo = false;
+            bool exists = false;
             using (SqlConnection connection = new SqlConnection(ConfigstringDAO.DecryptLsString()))
             {
                 SqlCommand command = connection.CreateCommand();
@@ -278,7 +278,7 @@ namespace GARTATRO.DAL_SQL
                     object ret = command.ExecuteScalar();
                     if (ret != null && (Convert.ToInt32(ret, mg.Cu()) > 0))
                     {
-                        boo = true;
+                        exists = true;
                     }
                 }
                 catch (Exception e)
@@ -286,7 +286,7 @@ namespace GARTATRO.DAL_SQL
                     exlog.InsException("LSPermissionDAO.cs ExistStaff", e.Message);
                 }
             }
-            return boo;
+            return exists;
         }
 
         /// <summary>
@@ -295,7 +295,7 @@ namespace GARTATRO.DAL_SQL
         /// </summary>
         public bool ExistStaff(string StaffId, string Role, string Department)
         {
-            bool boo = false;
+            bool exists = false;
             using (SqlConnection connection = new SqlConnection(ConfigstringDAO.DecryptLsString()))
             {
                 SqlCommand command = connection.CreateCommand();
@@ -313,7 +313,7 @@ namespace GARTATRO.DAL_SQL
                     object ret = command.ExecuteScalar();
                     if (ret != null && (Convert.ToInt32(ret, mg.Cu()) > 0))
                     {
-                        boo = true;
+                        exists = true;
                     }
                 }
                 catch (Exception e)
@@ -321,7 +321,7 @@ namespace GARTATRO.DAL_SQL
                     exlog.InsException("LSPermissionDAO.cs ExistStaff", e.Message);
                 }
             }
-            return boo;
+            return exists;
         }
     }
 }

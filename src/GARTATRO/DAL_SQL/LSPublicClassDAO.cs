@@ -265,7 +265,7 @@ namespace GARTATRO.DAL_SQL
         /// <param name="Project">工程</param>
         public bool ExistProject(string Table, string Project)
         {
-            bool bln = false;
+            bool exists = false;
             using (SqlConnection cn = new SqlConnection(ConfigstringDAO.DecryptLsString()))
             {
                 SqlCommand cmd = cn.CreateCommand();
@@ -285,7 +285,7 @@ namespace GARTATRO.DAL_SQL
                     {
                         if (Convert.ToInt32(returnvalue, mg.Cu()) > 0)
                         {
-                            bln = true;
+                            exists = true;
                         }
                     }
                 }
@@ -295,7 +295,7 @@ namespace GARTATRO.DAL_SQL
                 }
             }
 
-            return bln;
+            return exists;
         }
         /// <summary>
         /// 设置字段中的数据为同一默认值
@@ -335,7 +335,7 @@ namespace GARTATRO.DAL_SQL
         /// <param name="TableName">表名</param>
         public bool ExistTable(string TableName)
         {
-            bool bln = false;
+            bool exists = false;
             using (SqlConnection cn = new SqlConnection(ConfigstringDAO.DecryptLsString()))
             {
                 SqlCommand cmd = cn.CreateCommand();
@@ -353,7 +353,7 @@ namespace GARTATRO.DAL_SQL
                     {
                         if (Convert.ToInt32(returnvalue) > 0)
                         {
-                            bln = true;
+                            exists = true;
                         }
                     }
                     cn.Close();
@@ -365,7 +365,7 @@ namespace GARTATRO.DAL_SQL
 
             }
 
-            return bln;
+            return exists;
         }
         /// <summary>
         /// 删除表
@@ -403,7 +403,7 @@ namespace GARTATRO.DAL_SQL
         /// <returns>true/false</returns>
         public bool ExistValue(string Table, string Field, string Value)
         {
-            bool bln = false;
+            bool exists = false;
             using (SqlConnection cn = new SqlConnection(ConfigstringDAO.DecryptLsString()))
             {
                 SqlCommand cmd = cn.CreateCommand();
@@ -420,7 +420,7 @@ namespace GARTATRO.DAL_SQL
                     {
                         if (Convert.ToInt32(returnvalue) > 0)
                         {
-                            bln = true;
+                            exists = true;
                         }
                     }
                     cn.Close();
@@ -430,7 +430,7 @@ namespace GARTATRO.DAL_SQL
                     Exlog.InsException("LSPublicClassDAO.cs ExistValue", ex.Message);
                 }
             }
-            return bln;
+            return exists;
         }
 
         /// <summary>

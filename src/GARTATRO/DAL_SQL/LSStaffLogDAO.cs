@@ -126,7 +126,7 @@ namespace GARTATRO.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.InsException("LSStaffDAO.cs GetForbidDate", ex.Message);
+                    exlog.InsException("LSStaffLogDAO.cs GetForbidDate", ex.Message);
                 }
 
             }
