@@ -203,8 +203,8 @@ namespace LS.DAL_SQL
         //查询所有行业或区域
         public datasetinfo selectIndustry()
         {
-            datasetinfo dsstaff = new datasetinfo();
-            dsstaff.nException = -1;
+            datasetinfo dsindustry = new datasetinfo();
+            dsindustry.nException = -1;
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
             {
                 // Fill opens and closes the connection itself, so no explicit Open is needed; rows
@@ -216,23 +216,23 @@ namespace LS.DAL_SQL
                 {
 
                     sda.Fill(ds);
-                    dsstaff.ds = ds;
+                    dsindustry.ds = ds;
                 }
                 catch (Exception ex)
                 {
                     exlog.insexception("ls_industryDAO.cs selectIndustry", ex.Message);
-                    dsstaff.nException = 1;
-                    return dsstaff;
+                    dsindustry.nException = 1;
+                    return dsindustry;
                 }
             }
-            return dsstaff;
+            return dsindustry;
         }
 
         //查询一行业或区域
         public datasetinfo selectIndustry(int nId)
         {
-            datasetinfo dsstaff = new datasetinfo();
-            dsstaff.nException = -1;
+            datasetinfo dsindustry = new datasetinfo();
+            dsindustry.nException = -1;
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
             {
                 // An unknown id yields an empty table with nException still -1, so callers must
@@ -245,16 +245,16 @@ namespace LS.DAL_SQL
                 {
 
                     sda.Fill(ds);
-                    dsstaff.ds = ds;
+                    dsindustry.ds = ds;
                 }
                 catch (Exception ex)
                 {
                     exlog.insexception("ls_industryDAO.cs selectIndustry", ex.Message);
-                    dsstaff.nException = 1;
-                    return dsstaff;
+                    dsindustry.nException = 1;
+                    return dsindustry;
                 }
             }
-            return dsstaff;
+            return dsindustry;
         }
     }
 }

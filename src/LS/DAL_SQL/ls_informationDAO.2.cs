@@ -41,7 +41,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception e)
                 {
-                    exlog.insexception("ls_informationDAO.cs selectinformation selectinformation", e.Message);
+                    exlog.insexception("ls_informationDAO.cs selectinformation", e.Message);
                     dsinfo.nException = 1;
                     return dsinfo;
                 }
@@ -159,9 +159,9 @@ namespace LS.DAL_SQL
         /// </summary>
         public filesetinfo dataName()
         {
-            filesetinfo dsinfo = new filesetinfo();
-            dsinfo.nException = -1;
-            dsinfo.strPatch = "";
+            filesetinfo fsinfo = new filesetinfo();
+            fsinfo.nException = -1;
+            fsinfo.strPatch = "";
             using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
             {
                 SqlCommand cmd = conn.CreateCommand();
@@ -174,16 +174,16 @@ namespace LS.DAL_SQL
                     }
                     // DB_NAME() always yields one value for an open connection, so ExecuteScalar
                     // is expected to return non-null here.
-                    dsinfo.strPatch = cmd.ExecuteScalar().ToString();
+                    fsinfo.strPatch = cmd.ExecuteScalar().ToString();
                 }
                 catch (Exception e)
                 {
                     exlog.insexception("ls_informationDAO.cs dataName", e.Message);
-                    dsinfo.nException = 1;
-                    return dsinfo;
+                    fsinfo.nException = 1;
+                    return fsinfo;
                 }
             }
-            return dsinfo;
+            return fsinfo;
         }
 
 
@@ -194,9 +194,9 @@ namespace LS.DAL_SQL
         /// </summary>
         public filesetinfo datainfo(string dataType)
         {
-            filesetinfo dsinfo = new filesetinfo();
-            dsinfo.nException = -1;
-            dsinfo.strPatch = "";
+            filesetinfo fsinfo = new filesetinfo();
+            fsinfo.nException = -1;
+            fsinfo.strPatch = "";
             using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
             {
                 string strSql = "";
@@ -224,7 +224,7 @@ namespace LS.DAL_SQL
                     }
                     // If the registry value is absent, ExecuteScalar returns null and ToString
                     // throws into the catch. strPatch then stays "".
-                    dsinfo.strPatch = cmd.ExecuteScalar().ToString();
+                    fsinfo.strPatch = cmd.ExecuteScalar().ToString();
                 }
                 catch (Exception e)
                 {
@@ -233,7 +233,7 @@ namespace LS.DAL_SQL
                     exlog.insexception("ls_informationDAO.cs datainfo", e.Message);
                 }
             }
-            return dsinfo;
+            return fsinfo;
         }
 
 

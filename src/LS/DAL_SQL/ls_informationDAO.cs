@@ -40,7 +40,7 @@ namespace LS.DAL_SQL
                 catch (Exception ex)
                 {
                     // 插入异常日志
-                    exlog.insexception("ls_informationDAO.cs selectinformation selectinformation", ex.Message);
+                    exlog.insexception("ls_informationDAO.cs selectinformation", ex.Message);
 
                     // ds is not assigned on failure, so callers check strException before reading
                     // it.
@@ -193,7 +193,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_informationDAO.cs databack", ex.Message);
+                    exlog.insexception("ls_informationDAO.cs databack2000", ex.Message);
                     trinfo.strException = "备份数据库异常。";
                     return trinfo; 
                 }

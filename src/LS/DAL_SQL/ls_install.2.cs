@@ -509,10 +509,8 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception e)
                 {
-                    ls_exception ia = new ls_exception();
-                    // This step logs under the tag "createTable_postanddepartment", not its own
-                    // method name, so search the log for that tag.
-                    ia.insexception("ls_install.cs createTable_postanddepartment", e.Message);
+                    ls_exception log = new ls_exception();
+                    log.insexception("ls_install.cs createTable_permission", e.Message);
                     trinfo.nException = 1;
                     return trinfo;
                 }
@@ -801,14 +799,14 @@ namespace LS.DAL_SQL
                 SqlCommand sqlcmd = cn.CreateCommand();
                 // Three rows get ids 1, 2 and 3 from j + 1, because id in ls_sms is not an
                 // identity.
-                String[] iSmsName = { "尚景", "拓鹏", "希奥" };
-                for (int j = 0; j < iSmsName.Length; j++)
+                String[] smsarray = { "尚景", "拓鹏", "希奥" };
+                for (int j = 0; j < smsarray.Length; j++)
                 {
                     // The one command is reused and only its text is replaced on each pass. The
                     // connection opens on the first pass and stays open for the rest.
                     sqlcmd.CommandText = "INSERT INTO ls_sms " +
                                  "([id],[smsname]) " +
-              " VALUES (" + (j + 1) + ",'" + iSmsName[j] + "')";
+              " VALUES (" + (j + 1) + ",'" + smsarray[j] + "')";
                     try
                     {
                         if (cn.State == ConnectionState.Closed)

@@ -40,11 +40,10 @@ namespace LS.DAL_SQL
                 cmd.CommandText = "CREATE TABLE ls_information([id] [int]  not null ,[department] [varchar] (22) null, [tel] [varchar] (22) null,[email] [varchar] (102) null,[beian] [varchar] (32) null,[yanzheng] [varchar] (10) not null,[logerrnum] [int] not null,[stafflognum] [int] not null,[managerlognum] [int] not null,[sqlbackpath] [varchar] (150) null,[updatetime] [datetime] null,[defaultstyle_w] [varchar] (10) not null) ";
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
                     // Only Open depends on the if; ExecuteNonQuery runs either way. The connection
                     // is new, so it is always Closed here and is always opened first. A failure in
                     // either call lands in the catch.
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch (Exception e)
                 {
@@ -75,8 +74,7 @@ namespace LS.DAL_SQL
                 cmd.Parameters.AddWithValue("@dt", DateTime.Now);
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch (Exception e)
                 {
@@ -103,8 +101,7 @@ namespace LS.DAL_SQL
                 cmd.CommandText = "CREATE TABLE ls_notice([id] [int] IDENTITY (1,1) not null primary key,[noticetitle] [varchar] (50) not null,[noticecontent] [varchar] (620) not null,[industry] [varchar] (50) not null ,[department] [varchar] (50) not null ,[noticedate] [datetime] not null, [noticemanages] [varchar] (50) not null,[managerid] [varchar] (50) not null,[noviceview] [varchar] (4) not null,[attachment] [varchar] (200) null) ";
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch (Exception e)
                 {
@@ -132,8 +129,7 @@ namespace LS.DAL_SQL
                 cmd.CommandText = "CREATE TABLE ls_guestbook ([id] [int] IDENTITY (1,1) not null primary key, [证件号] [varchar] (52) not null,[留言人] [varchar] (22) not null,[industry] [varchar] (22) not null,[department] [varchar] (50) not null,[留言时间] [datetime] not null, [留言内容] [varchar] (220) not null,[回复内容] [varchar] (220) null,[回复时间] [datetime] null,[回复人] [varchar] (22) null,[回复人证件号] [varchar] (50) null  ) ";
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch (Exception e)
                 {
@@ -160,8 +156,7 @@ namespace LS.DAL_SQL
                 cmd.CommandText = "CREATE TABLE ls_staff([id] [int] IDENTITY (1,1) not null , [证件号] [varchar] (52) not null primary key, [登录名] [varchar] (52) null, [密码] [varchar] (52)  not null,[卡号] [varchar] (50)  null,[姓名] [varchar] (52)  not null,[主管部门] [varchar] (50) not null, [单位] [varchar] (50) not null,[权限] [varchar] (50) not null, [电话] [varchar] (22) null,[邮箱] [varchar] (200) null , [帐号状态] [varchar] (8) not null,[登录选择] [varchar] (50) not null,[重设密码] [varchar] (50) null) ";
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch (Exception e)
                 {
@@ -188,8 +183,7 @@ namespace LS.DAL_SQL
                 cmd.CommandText = "CREATE TABLE ls_managers([id] [int] IDENTITY (1,1) not null primary key, [managersloginname] [varchar] (42) not null,[managerspwd] [varchar] (34) not null, [managersname] [varchar] (22)  not null , [shenfenzheng] [varchar] (32)  null, [rank] [varchar] (20)  not null,[zhuangtai] [varchar] (8)  not null ) ";
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch (Exception e)
                 {
@@ -218,8 +212,7 @@ namespace LS.DAL_SQL
                 cmd.CommandText = "INSERT INTO ls_managers  VALUES ('admin','B6F36F18516456518F36105F0A3682DF','管理员','1234567890','超级管理员','正常')";
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch (Exception e)
                 {
@@ -244,8 +237,7 @@ namespace LS.DAL_SQL
                 cmd.CommandText = "CREATE TABLE ls_managerrank([id] [int] IDENTITY (1,1) not null  primary key, [rank] [varchar] (50) not null ) ";
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch (Exception e)
                 {
@@ -272,8 +264,7 @@ namespace LS.DAL_SQL
                 cmd.CommandText = "INSERT INTO ls_managerrank(rank) VALUES ('超级管理员')";
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch (Exception e)
                 {
@@ -298,8 +289,7 @@ namespace LS.DAL_SQL
                 cmd.CommandText = "CREATE TABLE ls_department ([id] [int] IDENTITY (1,1) not null  primary key,[industry] [varchar] (50) not null, [department] [varchar] (50) null ) ";
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch (Exception e)
                 {
@@ -326,8 +316,7 @@ namespace LS.DAL_SQL
                 cmd.CommandText = "INSERT INTO ls_department (industry,department) VALUES ('教育局','第一中学')";
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch (Exception e)
                 {
@@ -354,8 +343,7 @@ namespace LS.DAL_SQL
                 cmd.CommandText = "CREATE TABLE ls_stafflog ([id] [int] IDENTITY (1,1) not null primary key, [证件号] [varchar] (32)  null,[登录名] [varchar] (32) null,[姓名] [varchar] (32)  null,[登录时间] [datetime] null,[登录IP] [varchar](32) null, [密码验证] [varchar] (10) null) ";
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch (Exception e)
                 {
@@ -380,8 +368,7 @@ namespace LS.DAL_SQL
                 cmd.CommandText = "CREATE TABLE ls_managerlog([id] [int] IDENTITY (1,1) not null primary key, [登录名] [varchar] (32) not null,[登录时间] [datetime] not null,[登录IP] [varchar](32) not null, [密码验证] [varchar] (10) not null) ";
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch (Exception e)
                 {
@@ -408,8 +395,7 @@ namespace LS.DAL_SQL
                 cmd.CommandText = "CREATE TABLE ls_exception ([id] [int] IDENTITY (1,1) not null primary key, [time] [datetime]  null, [files] [varchar] (100)  null,[exceptions] [varchar] (1000)  null) ";
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch
                 {
@@ -433,10 +419,9 @@ namespace LS.DAL_SQL
             {
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
                     // Success means only that Open returned. The connection is closed again when
                     // the using block disposes it.
-                    if (blSqlA) conn.Open();
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open();
                 }
                 catch
                 {
@@ -464,8 +449,7 @@ namespace LS.DAL_SQL
                 cmd.CommandText = "DROP TABLE [" + (strTableName ?? "").Replace("]", "]]") + "]";
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch
                 {
@@ -492,8 +476,7 @@ namespace LS.DAL_SQL
                 cmd.CommandText = "CREATE TABLE ls_email([id] [int]  not null ,[emailname] [varchar] (200) null,[username] [varchar] (100) null, [passwd] [varchar] (50) null,[smtpname] [varchar] (50) null,[smtpport] [varchar] (50) null,[emailsign] [varchar] (50) null) ";
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch (Exception e)
                 {
@@ -519,8 +502,7 @@ namespace LS.DAL_SQL
                 cmd.CommandText = "INSERT INTO ls_email ([id],[emailname],[username],[passwd],[smtpname],[smtpport],[emailsign])  VALUES ('1','demo@163.com','demo@163.com','123456','smtp.163.com','25','XXX公司')";
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch (Exception e)
                 {
@@ -547,8 +529,7 @@ namespace LS.DAL_SQL
                 cmd.CommandText = "CREATE TABLE ls_sms([id] [int]  not null ,[smsname] [varchar] (50) not null,[status] [varchar] (50) null, [userid] [varchar] (50) null,[passwd] [varchar] (50) null,[channel] [varchar] (50) null,[sign] [varchar] (50) null,[str1] [varchar] (50) null,[str2] [varchar] (50) null) ";
                 try
                 {
-                    bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                    if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                    if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                 }
                 catch (Exception e)
                 {
@@ -581,8 +562,7 @@ namespace LS.DAL_SQL
                     cmd.CommandText = "INSERT INTO ls_sms ([id],[smsname])  VALUES (" + (n + 1) +",'" + smsarray[n] +"')";
                     try
                     {
-                        bool blSqlA = (conn.State == System.Data.ConnectionState.Closed);
-                        if (blSqlA) conn.Open(); cmd.ExecuteNonQuery(); 
+                        if (conn.State == System.Data.ConnectionState.Closed) conn.Open(); cmd.ExecuteNonQuery(); 
                     }
                     catch (Exception e)
                     {

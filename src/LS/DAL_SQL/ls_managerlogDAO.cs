@@ -171,7 +171,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_managerlogDAO.cs selectmanagerlog", ex.Message);
+                    exlog.insexception("ls_managerlogDAO.cs selectmanagerlognum", ex.Message);
                     trinfo.strException = "查询登录异常。";
                     return trinfo;
                 }
@@ -233,7 +233,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_managersDAO.cs delmanagerlog", ex.Message);
+                    exlog.insexception("ls_managerlogDAO.cs delmanagerlog", ex.Message);
                     trinfo.strException = "删除登录日志异常。";
                     return trinfo;
                 }
@@ -285,7 +285,7 @@ namespace LS.DAL_SQL
                     }
                     catch (Exception ex)
                     {
-                        exlog.insexception("ls_managerlogDAO.cs.cs updateManagerlogzhuantai", ex.Message);
+                        exlog.insexception("ls_managerlogDAO.cs updateManagerlogzhuantai", ex.Message);
                         trinfo.strException = "修改登录状态异常。";
                         return trinfo;
                     }

@@ -69,8 +69,7 @@ namespace LS.DAL_SQL
                                 }
                                 //8<<
                                 //9>>
-                                int nn = updatezhuangtai_true(ds.Tables[0].Rows[0]["managersloginname"].ToString());
-                                if (nn > 0)
+                                if (updatezhuangtai_true(ds.Tables[0].Rows[0]["managersloginname"].ToString()) > 0)
                                 {
                                     inlsinfo.nException = 1;
                                     return inlsinfo;
@@ -165,7 +164,7 @@ namespace LS.DAL_SQL
                 {
                     //异常登记
                     nText = 1;
-                    exlog.insexception("ls_managersDAO.cs updatezhuangtai", ex.Message);
+                    exlog.insexception("ls_managersDAO.cs updatezhuangtai_true", ex.Message);
                     return nText;
                 }
             }
@@ -441,7 +440,7 @@ namespace LS.DAL_SQL
                 //-1>>exception>>1
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_managersDAO.cs updatestaff", ex.Message);
+                    exlog.insexception("ls_managersDAO.cs updatemanager", ex.Message);
                     trinfo.nException = 1;
                     return trinfo;
                 }
@@ -482,7 +481,7 @@ namespace LS.DAL_SQL
                 //-1>>exception>>1
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_managersDAO.cs updatestaff", ex.Message);
+                    exlog.insexception("ls_managersDAO.cs updatemanager", ex.Message);
                     trinfo.nException = 1;
                     return trinfo;
                 }
@@ -589,7 +588,7 @@ namespace LS.DAL_SQL
                 //-1>>
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_managersDAO.cs selectmanager", ex.Message);
+                    exlog.insexception("ls_managersDAO.cs selectmanager_staff", ex.Message);
                     //-1>>exception>>1
                     dsinfo.nException = 1;
                     return dsinfo;

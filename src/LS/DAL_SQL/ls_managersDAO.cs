@@ -202,7 +202,7 @@ namespace LS.DAL_SQL
                     catch (Exception ex)
                     {
                         trinfo.strException = "设置用户状态异常。";
-                        exlog.insexception("ls_managersDAO.cs updatezhuangtai", ex.Message);
+                        exlog.insexception("ls_managersDAO.cs updatezhuangtai_true", ex.Message);
                         return trinfo;
                     }
                 }
@@ -628,7 +628,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_managersDAO.cs delstaff", ex.Message);
+                    exlog.insexception("ls_managersDAO.cs delmanager", ex.Message);
                     trinfo.strException = "删除管理员异常。";
                     return trinfo;
                 }
@@ -659,7 +659,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_managersDAO.cs updatestaff", ex.Message);
+                    exlog.insexception("ls_managersDAO.cs updatemanager", ex.Message);
                     trinfo.strException = "修改管理员密码异常。";
                     return trinfo;
                 }
@@ -700,7 +700,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_managersDAO.cs updatestaff", ex.Message);
+                    exlog.insexception("ls_managersDAO.cs updatemanager", ex.Message);
                     trinfo.strException = "修改管理员信息异常。";
                     return trinfo;
                 }

@@ -149,7 +149,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_messagetype.cs selectmessagetype", ex.Message);
+                    exlog.insexception("ls_messagetypeDAO.cs selectmessagetype", ex.Message);
                     dsinfo.strException = "查询异常。";
                     return dsinfo;
                 }

@@ -46,7 +46,7 @@ namespace LS.DAL_SQL
             }
             catch (Exception exp)
             {
-                exlog.insexception("ls_login_noticeDAO.cs selectnotice", exp.Message);
+                exlog.insexception("ls_noticeDAO.cs selectnotice", exp.Message);
                 dsinfo.nException = 1;
                 return dsinfo;
             }
@@ -73,7 +73,7 @@ namespace LS.DAL_SQL
             }
             catch (Exception exp)
             {
-                exlog.insexception("ls_login_noticeDAO.cs selectnotice", exp.Message);
+                exlog.insexception("ls_noticeDAO.cs selectnotice", exp.Message);
                 dsinfo.nException = 1;
                 return dsinfo;
             }
@@ -106,7 +106,7 @@ namespace LS.DAL_SQL
             }
             catch (Exception exp)
             {
-                exlog.insexception("ls_login_noticeDAO.cs selectnotice", exp.Message);
+                exlog.insexception("ls_noticeDAO.cs selectnotice", exp.Message);
                 dsinfo.nException = 1;
                 return dsinfo;
             }
@@ -142,7 +142,7 @@ namespace LS.DAL_SQL
             }
             catch (Exception exp)
             {
-                exlog.insexception("ls_login_noticeDAO.cs selectnotice", exp.Message);
+                exlog.insexception("ls_noticeDAO.cs selectnotice", exp.Message);
                 dsinfo.nException = 1;
                 return dsinfo;
             }
@@ -175,7 +175,7 @@ namespace LS.DAL_SQL
             }
             catch (Exception exp)
             {
-                exlog.insexception("ls_login_noticeDAO.cs selectnotice_Release", exp.Message);
+                exlog.insexception("ls_noticeDAO.cs selectnotice_Release", exp.Message);
                 dsinfo.nException = 1;
                 return dsinfo;
             }
@@ -224,7 +224,7 @@ namespace LS.DAL_SQL
             }
             catch (Exception exp)
             {
-                exlog.insexception("ls_login_noticeDAO.cs selectrowscount_department", exp.Message);
+                exlog.insexception("ls_noticeDAO.cs selectrowscount_department", exp.Message);
                 trinfo.nException = 1;
                 return trinfo;
             }
@@ -254,7 +254,7 @@ namespace LS.DAL_SQL
             }
             catch (Exception exp)
             {
-                exlog.insexception("ls_login_noticeDAO.cs selectrowscount", exp.Message);
+                exlog.insexception("ls_noticeDAO.cs selectrowscount", exp.Message);
                 trinfo.nException = 1;
                 return trinfo;
             }
@@ -305,7 +305,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception exp)
                 {
-                    exlog.insexception("ls_login_noticeDAO.cs insnotice", exp.Message);
+                    exlog.insexception("ls_noticeDAO.cs insnotice", exp.Message);
                     trinfo.nException = 1;
                     return trinfo;
                 }
@@ -359,7 +359,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception exp)
                 {
-                    exlog.insexception("ls_login_noticeDAO.cs updatenotice", exp.Message);
+                    exlog.insexception("ls_noticeDAO.cs updatenotice", exp.Message);
                     trinfo.nException = 1;
                     return trinfo;
                 }
@@ -395,7 +395,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception exp)
                 {
-                    exlog.insexception("ls_login_noticeDAO.cs delnotice", exp.Message);
+                    exlog.insexception("ls_noticeDAO.cs delnotice", exp.Message);
                     trinfo.nException = 1;
                     return trinfo;
                 }

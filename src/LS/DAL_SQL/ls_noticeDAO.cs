@@ -52,7 +52,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_login_noticeDAO.cs selectnotice", ex.Message);
+                    exlog.insexception("ls_noticeDAO.cs selectnotice", ex.Message);
                     dsinfo.strException = "查询公告异常。";
                     // On failure ds stays unset and only strException is filled, so callers must
                     // check strException before reading ds.
@@ -87,7 +87,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_login_noticeDAO.cs selectnotice", ex.Message);
+                    exlog.insexception("ls_noticeDAO.cs selectnotice", ex.Message);
                     dsinfo.strException = "查询公告异常。";
                     return dsinfo;
                 }
@@ -126,7 +126,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_login_noticeDAO.cs selectnotice", ex.Message);
+                    exlog.insexception("ls_noticeDAO.cs selectnotice", ex.Message);
                     dsinfo.strException = "查询公告异常。";
                     return dsinfo;
                 }
@@ -164,7 +164,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_login_noticeDAO.cs selectnotice_all", ex.Message);
+                    exlog.insexception("ls_noticeDAO.cs selectnotice_all", ex.Message);
                     dsinfo.strException = "查询公告异常。";
                     return dsinfo;
                 }
@@ -207,7 +207,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_login_noticeDAO.cs selectnotice", ex.Message);
+                    exlog.insexception("ls_noticeDAO.cs selectnotice", ex.Message);
                     dsinfo.strException = "查询公告异常。";
                     return dsinfo;
                 }
@@ -246,7 +246,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_login_noticeDAO.cs selectnotice", ex.Message);
+                    exlog.insexception("ls_noticeDAO.cs selectnotice", ex.Message);
                     dsinfo.strException = "查询公告异常。";
                     return dsinfo;
                 }
@@ -280,7 +280,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_login_noticeDAO.cs selectrowscount_all", ex.Message);
+                    exlog.insexception("ls_noticeDAO.cs selectrowscount_all", ex.Message);
                     trinfo.strException = "查询公告异常。";
                     return trinfo;
                 }
@@ -311,7 +311,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_login_noticeDAO.cs selectrowscount", ex.Message);
+                    exlog.insexception("ls_noticeDAO.cs selectrowscount", ex.Message);
                     trinfo.strException = "查询公告异常。";
                     return trinfo;
                 }
@@ -336,7 +336,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_login_noticeDAO.cs selectrowscount", ex.Message);
+                    exlog.insexception("ls_noticeDAO.cs selectrowscount", ex.Message);
                     trinfo.strException = "查询公告异常。";
                     return trinfo;
                 }
@@ -377,7 +377,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_login_noticeDAO.cs insnotice", ex.Message);
+                    exlog.insexception("ls_noticeDAO.cs insnotice", ex.Message);
                     trinfo.strException = "添加公告异常。";
                     return trinfo;
                 }
@@ -415,7 +415,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_login_noticeDAO.cs updatenotice", ex.Message);
+                    exlog.insexception("ls_noticeDAO.cs updatenotice", ex.Message);
                     trinfo.strException = "修改公告异常。";
                     return trinfo;
                 }
@@ -441,7 +441,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_login_noticeDAO.cs delnotice", ex.Message);
+                    exlog.insexception("ls_noticeDAO.cs delnotice", ex.Message);
                     trinfo.strException = "删除公告异常。";
                     return trinfo;
                 }
@@ -472,7 +472,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_login_noticeDAO.cs delnotice", ex.Message);
+                    exlog.insexception("ls_noticeDAO.cs delnotice", ex.Message);
                     trinfo.strException = "删除公告异常。";
                     return trinfo;
                 }

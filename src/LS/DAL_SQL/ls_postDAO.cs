@@ -43,7 +43,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception exp)
                 {
-                    exlog.insexception("ls_postDAO.csinspost inspost", exp.Message);
+                    exlog.insexception("ls_postDAO.cs inspost", exp.Message);
                     trinfo.nException = 1;
                     return trinfo;
                 }

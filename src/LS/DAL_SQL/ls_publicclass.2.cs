@@ -26,9 +26,9 @@ namespace LS.DAL_SQL
             string strcon = configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString);
             using(SqlConnection conn =new SqlConnection(strcon))
             {
-                string strConditions = "SELECT name FROM syscolumns WHERE (id = OBJECT_ID(@strTable)) AND (isnullable = 1)";
+                string strSql = "SELECT name FROM syscolumns WHERE (id = OBJECT_ID(@strTable)) AND (isnullable = 1)";
             
-                SqlDataAdapter da = new SqlDataAdapter(strConditions, conn);
+                SqlDataAdapter da = new SqlDataAdapter(strSql, conn);
                 da.SelectCommand.Parameters.AddWithValue("@strTable", strTable ?? "");
                 DataSet ds = new DataSet();
                 try
@@ -177,7 +177,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_rowscount.cs rowscount", ex.Message);
+                    exlog.insexception("ls_publicclass.cs rowscount", ex.Message);
                     trinfo.nException = 1;
                     return trinfo;
                 }                                    

@@ -371,7 +371,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception e)
                 {
-                    this.exlog.insexception("ls_publicclass.cs selectTable", e.Message);
+                    this.exlog.insexception("ls_publicclass.cs delTable", e.Message);
                     this.trinfo.strException = "删除表异常。";
                     return this.trinfo;
                 }
@@ -405,7 +405,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception e)
                 {
-                    this.exlog.insexception("ls_rowscount.cs rowscount", e.Message);
+                    this.exlog.insexception("ls_publicclass.cs rowscount", e.Message);
                     this.trinfo.strException = "查询数据异常。";
                     return this.trinfo;
                 }
@@ -427,12 +427,12 @@ namespace LS.DAL_SQL
             try
             {
                 SqlCommand command = connection.CreateCommand();
-                string str = "";
+                string wstr = "";
                 if (strConditions != "")
                 {
-                    str = " where " + strConditions;
+                    wstr = " where " + strConditions;
                 }
-                command.CommandText = "select count(*)  from " + strTable + " " + str + " ";
+                command.CommandText = "select count(*)  from " + strTable + " " + wstr + " ";
                 command.CommandType = CommandType.Text;
                 try
                 {

@@ -148,11 +148,11 @@ namespace LS.DAL_SQL
                     cmd.Transaction = conn.BeginTransaction();
                     if (status == "T")
                     {
-                        SqlCommand cmdlise = conn.CreateCommand();                        
-                        cmdlise.Transaction = cmd.Transaction;
-                        cmdlise.CommandType = CommandType.Text;
-                        cmdlise.CommandText = "UPDATE ls_sms SET status='' ";
-                        cmdlise.ExecuteNonQuery();
+                        SqlCommand cmdclear = conn.CreateCommand();                        
+                        cmdclear.Transaction = cmd.Transaction;
+                        cmdclear.CommandType = CommandType.Text;
+                        cmdclear.CommandText = "UPDATE ls_sms SET status='' ";
+                        cmdclear.ExecuteNonQuery();
                     }
                     trinfo.rowsnum = cmd.ExecuteNonQuery();
                     if (trinfo.rowsnum > 0)

@@ -109,11 +109,11 @@ namespace LS.DAL_SQL
                     command.Transaction = connection.BeginTransaction();
                     if (status == "T")
                     {
-                        SqlCommand command1 = connection.CreateCommand();
-                        command1.Transaction = command.Transaction;
-                        command1.CommandType = CommandType.Text;
-                        command1.CommandText = "UPDATE ls_sms SET status='' ";
-                        command1.ExecuteNonQuery();
+                        SqlCommand clearCommand = connection.CreateCommand();
+                        clearCommand.Transaction = command.Transaction;
+                        clearCommand.CommandType = CommandType.Text;
+                        clearCommand.CommandText = "UPDATE ls_sms SET status='' ";
+                        clearCommand.ExecuteNonQuery();
                     }
 
                     this.trinfo.rowsnum = command.ExecuteNonQuery();

@@ -126,13 +126,13 @@ namespace LS.DAL_SQL
                     cmd.Transaction = conn.BeginTransaction();
                     if (status == "T")
                     {
-                        SqlCommand cmd2 = conn.CreateCommand();
-                        cmd2.Transaction = cmd.Transaction;
-                        cmd2.CommandType = CommandType.Text;
+                        SqlCommand cmdclear = conn.CreateCommand();
+                        cmdclear.Transaction = cmd.Transaction;
+                        cmdclear.CommandType = CommandType.Text;
                         // This statement has no WHERE clause, so every row, including the target
                         // row, is blanked before cmd writes the new values.
-                        cmd2.CommandText = "UPDATE ls_smslist SET status='' ";
-                        cmd2.ExecuteNonQuery();
+                        cmdclear.CommandText = "UPDATE ls_smslist SET status='' ";
+                        cmdclear.ExecuteNonQuery();
                     }
                     // rowsnum counts only the rows changed by the main update, not by the reset.
                     trinfo.rowsnum = cmd.ExecuteNonQuery();
@@ -179,7 +179,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_smslistDAO.cs ins_sms", ex.Message);
+                    exlog.insexception("ls_smslistDAO.cs inssms", ex.Message);
                     trinfo.strException = "向SMS表中写入数据异常。";
                     return trinfo;
                 }

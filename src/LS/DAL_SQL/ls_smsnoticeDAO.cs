@@ -73,8 +73,8 @@ namespace LS.DAL_SQL
             return trinfo;
         }
         /// <summary>
-        /// Returns the templates of one category. The log tag and message repeat those of the
-        /// account query, so a failure logged here reads as selectsmsset.
+        /// Returns the templates of one category. On failure the message repeats that of the
+        /// account query.
         /// </summary>
         public datasetinfo selectsmsnotice(string templatecategories)
         {
@@ -94,7 +94,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_smsnoticeDAO.cs selectsmsset", ex.Message);
+                    exlog.insexception("ls_smsnoticeDAO.cs selectsmsnotice", ex.Message);
                     dsinfo.strException = "查询短信设置表异常。";
                     return dsinfo;
                 }

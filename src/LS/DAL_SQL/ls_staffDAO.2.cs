@@ -69,7 +69,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_staffDAO.cs selectconn", ex.Message);
+                    exlog.insexception("ls_staffDAO.cs selectconn_department", ex.Message);
                     trinfo.nException = 1;
                     return trinfo;
                 }
@@ -185,7 +185,7 @@ namespace LS.DAL_SQL
             dsinfo.dsrowscount = -1;
             string strLoginName = "";
             string strCardid = "";
-            string strStaffName = "员工";
+            string strPost = "员工";
             string strTel = "";
             string strEmail = "";
             string strZhuangtai = "正常";
@@ -208,9 +208,9 @@ namespace LS.DAL_SQL
                             return dsinfo;
                         }
 
-                        int rowscount = trinfo.rowscount;
+                        int nid = trinfo.rowscount;
 
-                        if (rowscount > 0)
+                        if (nid > 0)
                         {
                             strconn.Remove(0, strconn.Length);
                             strconn.Append("[证件号]='" + sqlquote(ds.Tables["all"].Rows[k]["证件号"].ToString()));
@@ -288,7 +288,7 @@ namespace LS.DAL_SQL
                                 }
                             }
                             strconn.Append("'");
-                            trinfo = editstaff_Column(rowscount, strconn.ToString());
+                            trinfo = editstaff_Column(nid, strconn.ToString());
                             if (trinfo.nException > 0)
                             {
                                 dsinfo.nException = 1;
@@ -320,16 +320,16 @@ namespace LS.DAL_SQL
                                     {
                                         if (ds.Tables["all"].Rows[k]["岗位"].ToString() != "")
                                         {
-                                            strStaffName = configstringDAO.EncryDatasting(ds.Tables["all"].Rows[k]["岗位"].ToString() + ds.Tables["all"].Rows[k]["证件号"].ToString().Substring(ds.Tables["all"].Rows[k]["证件号"].ToString().Length - 2, 2), insertkey);
+                                            strPost = configstringDAO.EncryDatasting(ds.Tables["all"].Rows[k]["岗位"].ToString() + ds.Tables["all"].Rows[k]["证件号"].ToString().Substring(ds.Tables["all"].Rows[k]["证件号"].ToString().Length - 2, 2), insertkey);
                                         }
                                         else
                                         {
-                                            strStaffName = configstringDAO.EncryDatasting("员工" + ds.Tables["all"].Rows[k]["证件号"].ToString().Substring(ds.Tables["all"].Rows[k]["证件号"].ToString().Length - 2, 2), insertkey);
+                                            strPost = configstringDAO.EncryDatasting("员工" + ds.Tables["all"].Rows[k]["证件号"].ToString().Substring(ds.Tables["all"].Rows[k]["证件号"].ToString().Length - 2, 2), insertkey);
                                         }
                                     }
                                     else
                                     {
-                                        strStaffName = configstringDAO.EncryDatasting("员工" + ds.Tables["all"].Rows[k]["证件号"].ToString().Substring(ds.Tables["all"].Rows[k]["证件号"].ToString().Length - 2, 2), insertkey);
+                                        strPost = configstringDAO.EncryDatasting("员工" + ds.Tables["all"].Rows[k]["证件号"].ToString().Substring(ds.Tables["all"].Rows[k]["证件号"].ToString().Length - 2, 2), insertkey);
                                     }
 
                                     if (ds.Tables["all"].Columns.Contains("电话"))
@@ -371,7 +371,7 @@ namespace LS.DAL_SQL
                                     objSqlCommand.Parameters.AddWithValue("@strCardid", strCardid);
                                     objSqlCommand.Parameters.AddWithValue("@strName", ds.Tables["all"].Rows[k]["姓名"].ToString());
                                     objSqlCommand.Parameters.AddWithValue("@strDepartments", ds.Tables["all"].Rows[k]["部门"].ToString());
-                                    objSqlCommand.Parameters.AddWithValue("@strPost", strStaffName);
+                                    objSqlCommand.Parameters.AddWithValue("@strPost", strPost);
                                     objSqlCommand.Parameters.AddWithValue("@strTel", strTel);
                                     objSqlCommand.Parameters.AddWithValue("@strEmail", strEmail);
                                     objSqlCommand.Parameters.AddWithValue("@strStatus", strZhuangtai);
@@ -632,7 +632,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_staffDAO.cs selectstaff_department", ex.Message);
+                    exlog.insexception("ls_staffDAO.cs selectstaff_Department", ex.Message);
                     dsinfo.nException = 1;
                     return dsinfo;
                 }
@@ -700,7 +700,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_staffDAO.cs selectstaff_department", ex.Message);
+                    exlog.insexception("ls_staffDAO.cs selectstaff_Department", ex.Message);
                     dsinfo.nException = 1;
                     return dsinfo;
                 }
@@ -1167,7 +1167,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_staffDAO.cs selectstaff", ex.Message);
+                    exlog.insexception("ls_staffDAO.cs select_staff_conditions", ex.Message);
                     dsinfo.nException = 1;
                     return dsinfo;
                 }
@@ -1197,7 +1197,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_staffDAO.cs selectstaff", ex.Message);
+                    exlog.insexception("ls_staffDAO.cs selectstaff_Conditions", ex.Message);
                     dsinfo.nException = 1;
                     return dsinfo;
                 }
@@ -1363,7 +1363,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception myerr)
                 {
-                    exlog.insexception("ls_staffDAO.cs updatestaff", myerr.Message);
+                    exlog.insexception("ls_staffDAO.cs editstaff_department", myerr.Message);
                     trinfo.nException = 1;
                     return trinfo;
                 }
@@ -1381,7 +1381,7 @@ namespace LS.DAL_SQL
         {
             trinfo.nException = -1;
             trinfo.rowsnum = -1;
-            byte[] strkey = configstringDAO.Decryppassting();
+            byte[] insertkey = configstringDAO.Decryppassting();
             using (SqlConnection objSqlConnection = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
             {
                 SqlCommand objSqlCommand = objSqlConnection.CreateCommand();
@@ -1389,7 +1389,7 @@ namespace LS.DAL_SQL
                 objSqlCommand.CommandText = "UPDATE ls_staff SET [岗位]=@strPost WHERE [证件号]=@strStaffId";
                 objSqlCommand.Parameters.AddWithValue("@strStaffId", strStaffId);
                 
-                objSqlCommand.Parameters.AddWithValue("@strPost", configstringDAO.EncryDatasting(strPost + strStaffId.Substring(strStaffId.Length - 2, 2), strkey));
+                objSqlCommand.Parameters.AddWithValue("@strPost", configstringDAO.EncryDatasting(strPost + strStaffId.Substring(strStaffId.Length - 2, 2), insertkey));
                 try
                 {
                     if (objSqlConnection.State == System.Data.ConnectionState.Closed)
@@ -1401,7 +1401,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception myerr)
                 {
-                    exlog.insexception("ls_staffDAO.cs updatestaff", myerr.Message);
+                    exlog.insexception("ls_staffDAO.cs editstaff_post", myerr.Message);
                     trinfo.nException = 1;
                     return trinfo;
                 }
@@ -1436,7 +1436,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception myerr)
                 {
-                    exlog.insexception("ls_staffDAO.cs updatestaff", myerr.Message);
+                    exlog.insexception("ls_staffDAO.cs editstaff_zhuangtai", myerr.Message);
                     trinfo.nException = 1;
                     return trinfo;
                 }
@@ -1472,7 +1472,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception myerr)
                 {
-                    exlog.insexception("ls_staffDAO.cs updatestaff", myerr.Message);
+                    exlog.insexception("ls_staffDAO.cs editstaff_lock", myerr.Message);
                     trinfo.nException = 1;
                     return trinfo;
                 }
@@ -1508,7 +1508,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception myerr)
                 {
-                    exlog.insexception("ls_staffDAO.cs updatestaff", myerr.Message);
+                    exlog.insexception("ls_staffDAO.cs editstaff_loginSelect", myerr.Message);
                     trinfo.nException = 1;
                     return trinfo;
                 }

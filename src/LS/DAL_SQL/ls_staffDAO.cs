@@ -79,7 +79,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception exp)
                 {
-                    exlog.insexception("ls_staffDAO.cs selectconn", exp.Message);
+                    exlog.insexception("ls_staffDAO.cs selectconn_Department", exp.Message);
                     trinfo.strException = "查询员工异常。";
                     return trinfo;
                 }
@@ -473,8 +473,8 @@ namespace LS.DAL_SQL
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
             {
                 string strSql_Selectstaff = "(([证件号]=@strStaff) OR ([登录名]=@strStaff) OR ([姓名] LIKE '%'+@strStaff+'%') )";
-                string comlingstr = "select * from [ls_staff] where " + strSql_Selectstaff + " order by id desc";
-                SqlDataAdapter da = new SqlDataAdapter(comlingstr, conn);
+                string strSql = "select * from [ls_staff] where " + strSql_Selectstaff + " order by id desc";
+                SqlDataAdapter da = new SqlDataAdapter(strSql, conn);
                 da.SelectCommand.Parameters.AddWithValue("@strStaff", strStaff ?? "");
                 DataSet ds = new DataSet();
                 try
@@ -506,11 +506,11 @@ namespace LS.DAL_SQL
                     strsql = "AND [主管部门]=@strIndustry";
             }
             string strSql_Selectstaff = "(([证件号]=@strStaff) OR ([登录名]=@strStaff) OR ([姓名] LIKE '%'+@strStaff+'%') ) " + strsql + " ";
-            string comlingstr = "select * from [ls_staff] where " + strSql_Selectstaff + " order by id desc";
+            string strSql = "select * from [ls_staff] where " + strSql_Selectstaff + " order by id desc";
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
             {
 
-                SqlDataAdapter da = new SqlDataAdapter(comlingstr, conn);
+                SqlDataAdapter da = new SqlDataAdapter(strSql, conn);
                 da.SelectCommand.Parameters.AddWithValue("@strStaff", strStaff ?? "");
                 da.SelectCommand.Parameters.AddWithValue("@strDepartment", strDepartment ?? "");
                 da.SelectCommand.Parameters.AddWithValue("@strIndustry", strIndustry ?? "");
@@ -522,7 +522,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception exp)
                 {
-                    exlog.insexception("ls_staffDAO.cs selectstaff", exp.Message);
+                    exlog.insexception("ls_staffDAO.cs selectstaff_Department", exp.Message);
                     dsinfo.strException = "查询员工异常。";
                     return dsinfo;
                 }
@@ -543,10 +543,10 @@ namespace LS.DAL_SQL
                 if (strIndustry != "")
                     strBuilder.Append(" AND [主管部门]=@strIndustry");
             }
-            string comlingstr = "select * from [ls_staff] where " + strBuilder.ToString() + " order by id desc";
+            string strSql = "select * from [ls_staff] where " + strBuilder.ToString() + " order by id desc";
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
             {
-                SqlDataAdapter da = new SqlDataAdapter(comlingstr, conn);
+                SqlDataAdapter da = new SqlDataAdapter(strSql, conn);
                 da.SelectCommand.Parameters.AddWithValue("@strStaff", strStaff ?? "");
                 da.SelectCommand.Parameters.AddWithValue("@strDepartment", strDepartment ?? "");
                 da.SelectCommand.Parameters.AddWithValue("@strIndustry", strIndustry ?? "");
@@ -570,11 +570,11 @@ namespace LS.DAL_SQL
         {
             dsinfo = new datasetinfo();
 
-            string comlingstr = "select TOP 10 * from [ls_staff] where [主管部门]= @strIndustry order by id ";
+            string strSql = "select TOP 10 * from [ls_staff] where [主管部门]= @strIndustry order by id ";
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
             {
 
-                SqlDataAdapter da = new SqlDataAdapter(comlingstr, conn);
+                SqlDataAdapter da = new SqlDataAdapter(strSql, conn);
                 da.SelectCommand.Parameters.AddWithValue("@strIndustry", strIndustry ?? "");
                 DataSet ds = new DataSet();
                 try
@@ -634,7 +634,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception exp)
                 {
-                    exlog.insexception("ls_staffDAO.cs selectstaff", exp.Message);
+                    exlog.insexception("ls_staffDAO.cs selectstaff_Conditions", exp.Message);
                     dsinfo.strException = "查询员工异常。";
                     return dsinfo;
                 }
@@ -1067,11 +1067,11 @@ namespace LS.DAL_SQL
         public datasetinfo select_staff_conditions(string strConditions)
         {
             dsinfo = new datasetinfo();
-            string comlingstr = "select * from [ls_staff] where " + strConditions + " order by id desc";
+            string strSql = "select * from [ls_staff] where " + strConditions + " order by id desc";
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
             {
 
-                SqlDataAdapter da = new SqlDataAdapter(comlingstr, conn);
+                SqlDataAdapter da = new SqlDataAdapter(strSql, conn);
                 DataSet ds = new DataSet();
                 try
                 {
@@ -1082,7 +1082,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception exp)
                 {
-                    exlog.insexception("ls_staffDAO.cs selectstaff", exp.Message);
+                    exlog.insexception("ls_staffDAO.cs select_staff_conditions", exp.Message);
                     dsinfo.strException = "查询员工异常。";
                     return dsinfo;
                 }
@@ -1093,11 +1093,11 @@ namespace LS.DAL_SQL
         public datasetinfo select_staff_name(string strStaffName)
         {
             dsinfo = new datasetinfo();
-            string comlingstr = "select * from [ls_staff] where [姓名]=@strStaffName";
+            string strSql = "select * from [ls_staff] where [姓名]=@strStaffName";
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
             {
 
-                SqlDataAdapter da = new SqlDataAdapter(comlingstr, conn);
+                SqlDataAdapter da = new SqlDataAdapter(strSql, conn);
                 da.SelectCommand.Parameters.AddWithValue("@strStaffName", strStaffName ?? "");
                 DataSet ds = new DataSet();
                 try
@@ -1118,11 +1118,11 @@ namespace LS.DAL_SQL
         public datasetinfo select_staff_name(string strStaffName, string strDepartment)
         {
             dsinfo = new datasetinfo();
-            string comlingstr = "select * from [ls_staff] where [姓名]=@strStaffName AND  [单位]=@strDepartment";//不能用in
+            string strSql = "select * from [ls_staff] where [姓名]=@strStaffName AND  [单位]=@strDepartment";//不能用in
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
             {
 
-                SqlDataAdapter da = new SqlDataAdapter(comlingstr, conn);
+                SqlDataAdapter da = new SqlDataAdapter(strSql, conn);
                 da.SelectCommand.Parameters.AddWithValue("@strStaffName", strStaffName ?? "");
                 da.SelectCommand.Parameters.AddWithValue("@strDepartment", strDepartment ?? "");
                 DataSet ds = new DataSet();
@@ -1144,11 +1144,11 @@ namespace LS.DAL_SQL
         public datasetinfo select_staff_name(string strStaffName, string strDepartment, string strIndustry)
         {
             dsinfo = new datasetinfo();
-            string comlingstr = "select * from [ls_staff] where [姓名]=@strStaffName AND  [单位]=@strDepartment AND [主管部门]=@strIndustry";
+            string strSql = "select * from [ls_staff] where [姓名]=@strStaffName AND  [单位]=@strDepartment AND [主管部门]=@strIndustry";
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
             {
 
-                SqlDataAdapter da = new SqlDataAdapter(comlingstr, conn);
+                SqlDataAdapter da = new SqlDataAdapter(strSql, conn);
                 da.SelectCommand.Parameters.AddWithValue("@strStaffName", strStaffName ?? "");
                 da.SelectCommand.Parameters.AddWithValue("@strDepartment", strDepartment ?? "");
                 da.SelectCommand.Parameters.AddWithValue("@strIndustry", strIndustry ?? "");
@@ -1171,11 +1171,11 @@ namespace LS.DAL_SQL
         public datasetinfo select_staff_name_industry(string strStaffName,string strIndustry)
         {
             dsinfo = new datasetinfo();
-            string comlingstr = "select * from [ls_staff] where [姓名]=@strStaffName AND  [主管部门]=@strIndustry";
+            string strSql = "select * from [ls_staff] where [姓名]=@strStaffName AND  [主管部门]=@strIndustry";
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
             {
 
-                SqlDataAdapter da = new SqlDataAdapter(comlingstr, conn);
+                SqlDataAdapter da = new SqlDataAdapter(strSql, conn);
                 da.SelectCommand.Parameters.AddWithValue("@strStaffName", strStaffName ?? "");
                 da.SelectCommand.Parameters.AddWithValue("@strIndustry", strIndustry ?? "");
                 DataSet ds = new DataSet();
@@ -1330,11 +1330,11 @@ namespace LS.DAL_SQL
         public datasetinfo select_login(string strStaff)
         {
             dsinfo = new datasetinfo(); 
-            string comlingstr = "select * from [ls_staff] where [证件号]=@strStaff OR [登录名]=@strStaff ";
+            string strSql = "select * from [ls_staff] where [证件号]=@strStaff OR [登录名]=@strStaff ";
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
             {
 
-                SqlDataAdapter da = new SqlDataAdapter(comlingstr, conn);
+                SqlDataAdapter da = new SqlDataAdapter(strSql, conn);
                 da.SelectCommand.Parameters.AddWithValue("@strStaff", strStaff ?? "");
                 DataSet ds = new DataSet();
                 try

@@ -129,7 +129,7 @@ namespace LS.DAL_SQL
         public int insls_log(string strLoginId, string strLoginName, string strName, string logintime, string loginip, string loginyanzheng)
         {
             //-3>>
-            int nText = -1;
+            int nException = -1;
             // ------------------------
             using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
             {
@@ -154,12 +154,12 @@ namespace LS.DAL_SQL
                 catch (Exception ex)
                 {
                     exlog.insexception("ls_stafflogDAO.cs insls_log", ex.Message);
-                    nText = 1;
+                    nException = 1;
                     //存异常表
-                    return nText;
+                    return nException;
                 }
             }
-            return nText;
+            return nException;
         }
 
         //删除
@@ -187,7 +187,7 @@ namespace LS.DAL_SQL
                 //-1>>exception>>1
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_managersDAO.cs delstafflog", ex.Message);
+                    exlog.insexception("ls_stafflogDAO.cs delstafflog", ex.Message);
                     trinfo.nException = 1;
                     return trinfo;
                 }
@@ -272,7 +272,7 @@ namespace LS.DAL_SQL
                 //-1>>exception>>1
                 catch (Exception ex)
                 {
-                    exlog.insexception("ls_managersDAO.cs delstafflog_staffnumber", ex.Message);
+                    exlog.insexception("ls_stafflogDAO.cs delstafflog_staffnumber", ex.Message);
                     trinfo.nException = 1;
                     return trinfo;
                 }

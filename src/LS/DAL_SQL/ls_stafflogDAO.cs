@@ -112,12 +112,12 @@ namespace LS.DAL_SQL
                 try
                 {
                     string sqlerrornum = "select [密码验证] from ls_stafflog where [证件号] =@loginId order by [id] desc";
-                    SqlDataAdapter cmd = new SqlDataAdapter(sqlerrornum, myConnection);
-                    cmd.SelectCommand.Parameters.AddWithValue("@loginId", loginId ?? "");
+                    SqlDataAdapter sda = new SqlDataAdapter(sqlerrornum, myConnection);
+                    sda.SelectCommand.Parameters.AddWithValue("@loginId", loginId ?? "");
                     DataSet dts = new DataSet();//定义存储数据集类
                     try
                     {
-                        cmd.Fill(dts);
+                        sda.Fill(dts);
                         for (int i = 0; i < dts.Tables[0].Rows.Count; i++)
                         {
                             // Rows come newest first, so the index of the first "正确" row is the
@@ -226,7 +226,7 @@ namespace LS.DAL_SQL
                 catch (System.Exception ex)
                 {
                     //写入日志
-                    exlog.insexception("ls_managersDAO.cs delstafflog", ex.Message);
+                    exlog.insexception("ls_stafflogDAO.cs delstafflog", ex.Message);
                     trinfo.strException = "删除员工登录日志异常。";
                     return trinfo;
                 }
@@ -251,7 +251,7 @@ namespace LS.DAL_SQL
         {
             //创建一个实例
             trinfo = new Model.transitinfo();
-            string nid = "";
+            string strid = "";
             //先查询出该证件号最近一条记录的id
             dsinfo = this.selectstafflog_Login(strStaffId);
             // When the lookup fails, its message is passed on and no update is attempted.
@@ -263,14 +263,14 @@ namespace LS.DAL_SQL
             // Row 0 is the latest entry because selectstafflog_Login orders by id descending.
             if(dsinfo.ds.Tables[0].Rows.Count>0)
             {
-                nid= dsinfo.ds.Tables[0].Rows[0][0].ToString();
+                strid= dsinfo.ds.Tables[0].Rows[0][0].ToString();
             }
             // After this method returns, the dsinfo field is null rather than holding the lookup
             // result.
             dsinfo = null;
             // When the identifier has no entries, nothing is updated and no error is set, so
             // rowsnum keeps its default.
-            if(nid!="")
+            if(strid!="")
             {
                 using (SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString))
                 {
@@ -279,7 +279,7 @@ namespace LS.DAL_SQL
                     // This writes the same "正确" value that selecterrornum looks for, so marking
                     // the latest entry brings the failure count back to 0.
                     myCommand.CommandText = "UPDATE ls_stafflog SET [密码验证]='正确' WHERE [id]=@nid ";
-                    myCommand.Parameters.AddWithValue("@nid", nid);
+                    myCommand.Parameters.AddWithValue("@nid", strid);
                     try
                     {
                         if (myConnection.State == ConnectionState.Closed) { myConnection.Open(); }

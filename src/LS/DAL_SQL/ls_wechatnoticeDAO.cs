@@ -34,7 +34,7 @@ namespace LS.DAL_SQL
                 }
                 catch (Exception erx)
                 {
-                    exlog.insexception("ls_wechatnoticeDAO.cs selectwechatnotice", erx.Message);
+                    exlog.insexception("ls_wechatnoticeDAO.cs selectls_wechatnotice", erx.Message);
                     dsinfo.strException = "查询通知微信设置表异常。";
                     return dsinfo;
                 }
@@ -88,11 +88,11 @@ namespace LS.DAL_SQL
             {
                 SqlDataAdapter da = new SqlDataAdapter();
                 DataSet ds = new DataSet();
-                SqlCommand d = conn.CreateCommand();
-                d.CommandText = "select * from [ls_wechatnotice] where templatecategories =@templatecategories";
-                d.Parameters.AddWithValue("@templatecategories", templatecategories);
+                SqlCommand cmd = conn.CreateCommand();
+                cmd.CommandText = "select * from [ls_wechatnotice] where templatecategories =@templatecategories";
+                cmd.Parameters.AddWithValue("@templatecategories", templatecategories);
                 // Fill opens the command's connection itself and closes it afterwards.
-                da.SelectCommand = d;
+                da.SelectCommand = cmd;
                 try
                 {
                     da.Fill(ds);

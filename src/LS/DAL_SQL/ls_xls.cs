@@ -46,18 +46,18 @@ namespace LS.DAL_SQL
             }
             
             OleDbConnection myConn = new OleDbConnection(strCon);
-            OleDbDataAdapter myCommand = new OleDbDataAdapter("select * from [Sheet1$]", myConn);
+            OleDbDataAdapter myAdapter = new OleDbDataAdapter("select * from [Sheet1$]", myConn);
             DataSet myDataSet = new DataSet();
             try
             {
-                myCommand.Fill(myDataSet, "all");
-                myCommand.Fill(myDataSet, 0, 10, "view");
+                myAdapter.Fill(myDataSet, "all");
+                myAdapter.Fill(myDataSet, 0, 10, "view");
                 dsinfo.ds = myDataSet;
                 File.Delete(FileName); //上传完成后即删除制定目录的文件
             }
             catch (Exception ex)
             {
-                exlog.insexception("ls_uploadfile_xls.cs uploadfile_xls", ex.Message);
+                exlog.insexception("ls_xls.cs uploadfile_xls", ex.Message);
                 dsinfo.nException = 1;
                 return dsinfo; 
             }
@@ -362,10 +362,10 @@ namespace LS.DAL_SQL
                         cxSql.Remove(0, cxSql.Length);//清空数据缓冲池
                     }
                     //考虑有效性，人员部门没有定义好则固定显示10行
-                    int num = 10 - dsinfo.ds.Tables[0].Rows.Count;
-                    if (num > 0)
+                    int fillnum = 10 - dsinfo.ds.Tables[0].Rows.Count;
+                    if (fillnum > 0)
                     {
-                        for (int j = 0; j < num; j++)
+                        for (int j = 0; j < fillnum; j++)
                         {
                             cxSql.Append("INSERT INTO sheet1 VALUES('1000','测试姓名','测试部门','" + datetime + "','测试数据行，可以删除','");                    
                             for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
@@ -501,7 +501,7 @@ namespace LS.DAL_SQL
             }
             catch (Exception ex)
             {
-                exlog.insexception("ls_xls.cs Write_xls_wage", ex.Message);
+                exlog.insexception("ls_xls.cs Write_xls_wagesum", ex.Message);
                 info.nException = 1;
                 return info;
             }
