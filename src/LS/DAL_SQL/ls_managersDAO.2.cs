@@ -112,7 +112,7 @@ namespace LS.DAL_SQL
 
         public int updatezhuangtai(string UserName)
         {
-            int nText = -1;
+            int nException = -1;
             using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
             {
                 SqlCommand cmd = conn.CreateCommand();
@@ -132,17 +132,17 @@ namespace LS.DAL_SQL
                 catch (Exception ex)
                 {
                     //异常登记
-                    nText = 1;
+                    nException = 1;
                     exlog.insexception("ls_managersDAO.cs updatezhuangtai", ex.Message);
-                    return nText;
+                    return nException;
                 }
             }
-            return nText;
+            return nException;
         }
 
         public int updatezhuangtai_true(string UserName)
         {
-            int nText = -1;
+            int nException = -1;
             using (SqlConnection conn = new SqlConnection(configstringDAO.Decryplssting(ConfigurationManager.ConnectionStrings["lsstring"].ConnectionString)))
             {
                 SqlCommand cmd = conn.CreateCommand();
@@ -163,12 +163,12 @@ namespace LS.DAL_SQL
                 catch (Exception ex)
                 {
                     //异常登记
-                    nText = 1;
+                    nException = 1;
                     exlog.insexception("ls_managersDAO.cs updatezhuangtai_true", ex.Message);
-                    return nText;
+                    return nException;
                 }
             }
-            return nText;
+            return nException;
         }
 
         public datasetinfo selectmanager(int nid)
